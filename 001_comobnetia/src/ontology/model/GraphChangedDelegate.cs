@@ -1,4 +1,3 @@
-using com.obnetia.ontology.configuration;
 
 namespace com.obnetia.ontology.model
 {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using com.obnetia.ontology.model;
 using com.obnetia.ontology.connection;
 using com.obnetia.ontology.widgets;
-using com.obnetia.ontology.widgets.formelements;
 
 namespace com.obnetia.ontology.widgets{
 	/// <summary>

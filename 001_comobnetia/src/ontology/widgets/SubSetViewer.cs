@@ -5,10 +5,8 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using com.obnetia.ontology.connection;
-using com.obnetia.ontology.util;
 using com.obnetia.ontology.model;
-using com.obnetia.ontology.configuration;
-using com.obnetia.widgets;
+using com.obnetia.widget;
 using com.obnetia.util;
 
 namespace com.obnetia.ontology.widgets
