@@ -68,7 +68,7 @@ namespace com.obnetia.ontology.connection
 						if (cc.relations[a].RelationType.isGeneralisation())
 							swriter.WriteLine("is_a: " + cc.relations[a].fromConcept.acc);
 						else
-							swriter.WriteLine(cc.relations[a].RelationType.RelationName + cc.relations[a].fromConcept.acc);
+							swriter.WriteLine("relationship: " + cc.relations[a].RelationType.RelationName + " " + cc.relations[a].fromConcept.acc);
 					}
 				}
 			}
