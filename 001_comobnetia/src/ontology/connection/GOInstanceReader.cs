@@ -70,10 +70,6 @@ namespace com.obnetia.ontology.connection
             string dbid=headers[DatabaseIdColumn];
             string goid=headers[GoIdColumn];
 
-            if (goid.ToLower().StartsWith("go:")){
-              goid=goid.Substring(3);
-            }
-
             string dbname=null;
             if(DatabaseNameColumn!=-1) {
               dbname=headers[DatabaseNameColumn];
