@@ -583,7 +583,7 @@ namespace com.obnetia.ontology.widgets
 						toPoints[k][0] = AnimationCenter[0];
 						toPoints[k][1] = AnimationCenter[1];
 						AnimationRelationship[k].depth = 1;
-						AnimationRelationship[k].relation = (toConcept.relations[k]);
+						AnimationRelationship[k].relation = (toConcept.relations[i]);
 						if (toConcept.relations[i].toConcept.Equals(toConcept))
 						{
 							AnimationRelationship[k].inverse = true;
