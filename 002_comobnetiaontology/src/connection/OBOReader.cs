@@ -249,6 +249,7 @@ namespace com.obnetia.ontology.connection
                         }
 				}
             }
+			sreader.Close();
 			ParsedTerm[] ct = new ParsedTerm[parsedConcepts.Count];
 			System.Array.Copy(parsedConcepts.ToArray(), 0, ct, 0, ct.Length);
 			System.Console.WriteLine(ct.Length);
