@@ -398,7 +398,7 @@ namespace com.obnetia
 			searchDialog.conceptModel = conceptModel;
 			searchDialog.selectionModel = selectionModel;
 			searchDialog.Reset();
-			searchDialog.Location = new Point(this.Right, this.Top);
+			searchDialog.Location = new Point(this.Right - searchDialog.Width, this.Top);
 			searchDialog.Show();
 		}
 
