@@ -259,7 +259,7 @@ namespace com.obnetia
 				browser.setSelectionModel(selectionModel);
 			}
 			selectionModel.SelectionHandler += new GraphSelectionEventHandler(selectionChanged);
-			showMatrix();
+			matrixViewer.setConceptModel(conceptModel);
 			scoreModel.ScoredRelationTypes = meta.RelationTypes;
 			this.Text = "Ontology Browser " + Version.getClientVersion() + " - " + fileName;
 			if (searchDialog != null && !searchDialog.IsDisposed)
@@ -284,20 +284,14 @@ namespace com.obnetia
 		}
 
 		/// <summary>
-		/// The matrix takes a model only once it holds products; it is handed the selected concept
-		/// as MatrixViewer.aMain hands it one.
+		/// The matrix, which takes a model only once it holds products, is handed the selected
+		/// concept as MatrixViewer.aMain hands it one.
 		/// </summary>
-		protected void showMatrix()
+		protected void selectionChanged(GraphSelectionModel sender, GraphSelectionEventArgs args)
 		{
-			matrixViewer.setConceptModel(conceptModel);
 			if (conceptModel.ProductInstanceTable != null && conceptModel.ProductInstanceTable.Count > 0)
 				matrixViewer.changeConsumer(conceptModel,
 					new GraphChangedEventArgs(CurrentConcept, GraphChangedEventArgs.REASON.MODIFIED));
-		}
-
-		protected void selectionChanged(GraphSelectionModel sender, GraphSelectionEventArgs args)
-		{
-			showMatrix();
 		}
 
 		private void openMenuItem_Click(object sender, EventArgs e)
@@ -349,7 +343,7 @@ namespace com.obnetia
 				MessageBox.Show(reader.ErrorMessage, "Import Annotations");
 				return;
 			}
-			showMatrix();
+			matrixViewer.setConceptModel(conceptModel);
 			scoreModel.init();
 			conceptModel.notifyConsumers(new GraphChangedEventArgs(CurrentConcept, GraphChangedEventArgs.REASON.MODIFIED));
 		}
