@@ -249,6 +249,7 @@ namespace com.obnetia
 			host(similarityPanel, similarityPage);
 			host(matrixViewer, matrixPage);
 			matrixViewer.addTypes(new string[] {"Shared products"});
+			matrixViewer.setData(new Hashtable(), new Hashtable());
 
 			IOntologyBrowser[] browsers = new IOntologyBrowser[] {
 				treeViewer, detailsPanel, goMap, subSetViewer, similarityPanel};
