@@ -4,7 +4,6 @@
  * through addConsumer, as GraphSelectionModel does for its consumers, and are told when a
  * relation is switched on or off, or when a concept changes.
  */
-using System;
 using System.Collections;
 using com.obnetia.ontology.widgets;
 

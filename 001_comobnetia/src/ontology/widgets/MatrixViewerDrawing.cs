@@ -77,7 +77,6 @@ namespace com.obnetia.ontology.widgets
 				}
 				replotData = false;
 			}
-			currentGraphics = g;
 			g.Clear(BackColor);
 			g.DrawImage(offScreenBmp, 0, 0);
 			for (int i = 0; i < selectedOntologyTerms.Length; i++)
