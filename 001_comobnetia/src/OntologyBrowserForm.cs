@@ -458,8 +458,9 @@ namespace com.obnetia
 		{
 			ReadEmbedded.Init();
 			OntologyBrowserForm form = new OntologyBrowserForm();
+			// Opened once the window has its size, as File > Open does, so that the views fit their pages.
 			if (args.Length > 0)
-				form.openOntology(args[0]);
+				form.Shown += delegate { form.openOntology(args[0]); };
 			Application.Run(form);
 		}
 	}

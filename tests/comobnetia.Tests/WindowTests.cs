@@ -149,9 +149,24 @@ namespace com.obnetia.Tests
 		}
 
 		[Fact]
-		public void StartShowsTheVersionInTheTitle()
+		public void StartOpensItsFileWithTheVersionInTheTitleAndFitsTheDetails()
 		{
-			Assert.Contains(Version.getClientVersion(), new OntologyBrowserForm().Text);
+			window.Hide();
+			string title = null;
+			List<string> outside = new List<string>();
+			using (Driver driver = new Driver().On<OntologyBrowserForm>(f => {
+				Application.DoEvents();
+				OntologyBrowserForm started = (OntologyBrowserForm)f;
+				title = started.Text;
+				foreach (Control box in started.detailsPanel.Controls)
+					if (!started.detailsPanel.Parent.ClientRectangle.Contains(box.Bounds))
+						outside.Add(box.Name);
+				started.Close();
+			}))
+				OntologyBrowserForm.Main(new[] {Data.Obo});
+			Assert.Contains(Version.getClientVersion(), title);
+			Assert.EndsWith(Data.Obo, title);
+			Assert.Empty(outside);
 		}
 
 		[Fact]
