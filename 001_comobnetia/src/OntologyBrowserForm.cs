@@ -324,8 +324,10 @@ namespace com.obnetia
 			ImportForm importForm = new ImportForm();
 			importForm.FileName = name;
 			importForm.ShowDialog(this);
-			// Mono leaves the owner disabled after the wizard's pages, each a dialog opened by the one before.
+			// Mono leaves the owner and the dialogs it owns disabled after the wizard's pages, each a dialog opened by the one before.
 			this.Enabled = true;
+			foreach (Form owned in OwnedForms)
+				owned.Enabled = true;
 			if (importForm.LastForm == null || importForm.LastForm.DialogResult != DialogResult.OK)
 				return;
 			HeaderForm headerForm = (HeaderForm)importForm.LastForm;

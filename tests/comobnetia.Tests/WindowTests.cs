@@ -340,6 +340,8 @@ namespace com.obnetia.Tests
 		{
 			window.Menu.MenuItems[1].MenuItems[0].PerformClick();
 			SearchForConceptsDialog dialog = window.searchDialog;
+			Import();
+			Assert.True(dialog.Enabled);
 			Func<string, bool, string[]> search = (text, definitions) => {
 				Find<TextBox>(dialog, "textBox1").Text = text;
 				Find<CheckBox>(dialog, "conceptDefinitionBox").Checked = definitions;
