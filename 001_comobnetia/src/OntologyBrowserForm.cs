@@ -260,7 +260,6 @@ namespace com.obnetia
 				browser.setSelectionModel(selectionModel);
 			}
 			selectionModel.SelectionHandler += new GraphSelectionEventHandler(selectionChanged);
-			matrixViewer.setConceptModel(conceptModel);
 			scoreModel.ScoredRelationTypes = meta.RelationTypes;
 			this.Text = "Ontology Browser " + Version.getClientVersion() + " - " + fileName;
 			if (searchDialog != null && !searchDialog.IsDisposed)
