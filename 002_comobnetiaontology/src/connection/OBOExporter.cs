@@ -19,7 +19,7 @@ namespace com.obnetia.ontology.connection
 					return false;
 				if (Concept == null)
 					return false;
-				StreamWriter swriter = File.CreateText(FileName);
+				using StreamWriter swriter = File.CreateText(FileName);
 				swriter.WriteLine("format-version: 1.0");
 				swriter.WriteLine("date: " + System.DateTime.Now.ToLongDateString());
 				swriter.WriteLine("saved-by: noidea");

@@ -92,7 +92,7 @@ namespace com.obnetia.ontology.connection
 				fp.Init();
 				try
 				{
-					Stream s = System.IO.File.Create(cName);
+					using Stream s = System.IO.File.Create(cName);
 					IFormatter si = new BinaryFormatter();
 					si.Serialize(s, fp.MetaInformation);
 					s.Flush();
@@ -121,7 +121,7 @@ namespace com.obnetia.ontology.connection
 			if (FileName == null || !System.IO.File.Exists(FileName))
 				return ;
 			
-			StreamReader sreader = System.IO.File.OpenText(FileName);
+			using StreamReader sreader = System.IO.File.OpenText(FileName);
 			
 			int linenumber = 0;
 			
@@ -176,11 +176,11 @@ namespace com.obnetia.ontology.connection
                             if (line.EndsWith("\\"))
                             {
                                 multiLineOn = true;
-                                mlStrBuilder.Append(line.Substring(0, line.LastIndexOf("\\") - 1).Replace("\\", ""));
+                                mlStrBuilder.Append(line.Substring(0, line.LastIndexOf("\\")).Replace("\\", ""));
                             }
                             else
                             {
-                                currentTerm.Def = mlStrBuilder.ToString();
+                                currentTerm.Def = mlStrBuilder.Append(line.Replace("\\", "")).ToString();
                             }
                         }
                         else if (currentTerm != null)
@@ -200,7 +200,7 @@ namespace com.obnetia.ontology.connection
                                 {
                                     multiLineOn = true;
                                     mlStrBuilder = new StringBuilder();
-                                    System.String tmpLine = parts[1].Substring(0, (System.Math.Min(parts[1].Length, parts[1].LastIndexOf("\\") - 1)) - (0));
+                                    System.String tmpLine = parts[1].Substring(0, (System.Math.Min(parts[1].Length, parts[1].LastIndexOf("\\"))) - (0));
 
                                     tmpLine = tmpLine.Replace("\\", "");
 

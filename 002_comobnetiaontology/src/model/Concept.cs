@@ -105,23 +105,24 @@ namespace com.obnetia.ontology.model
 			for (int a = 0; a < c.AllConcepts.Length; a++)
 			{
 				c.AllConcepts[a].Visited = false;
-				c.Score = 0;
-				c.isNavigable = false;
+				c.AllConcepts[a].Score = 0;
+				c.AllConcepts[a].isNavigable = false;
 			}
 		}
-		protected static System.Collections.ArrayList getSubConcepts(Concept c)
+		protected static System.Collections.ArrayList getSubConcepts(Concept c, System.Collections.Hashtable walked)
 		{
 			System.Collections.ArrayList retSet = new System.Collections.ArrayList();
 			if (c == null)
 				return retSet;
-			if (c.relations == null)
+			if (c.relations == null || walked.ContainsKey(c))
 				return retSet;
+			walked.Add(c, null);
 			for (int a = 0; a < c.relations.Length; a++)
 			{
 				if (c.relations[a].toConcept != null && (object) c.relations[a].fromConcept == c && c.relations[a].IsNavigable)
 				{
 					retSet.Add(c.relations[a].toConcept);
-					retSet.AddRange(getSubConcepts(c.relations[a].toConcept));
+					retSet.AddRange(getSubConcepts(c.relations[a].toConcept, walked));
 				}
 			}
 			return retSet;
@@ -231,7 +232,7 @@ namespace com.obnetia.ontology.model
 		{
 			System.Collections.ArrayList availProtTable = new System.Collections.ArrayList();
 			//find all relevant concepts throughout all queried trees
-			availProtTable.AddRange(getSubConcepts(startConcept));
+			availProtTable.AddRange(getSubConcepts(startConcept, new System.Collections.Hashtable()));
 			//eliminate double ups 
 			System.Collections.Hashtable singleFindTable = new System.Collections.Hashtable();
 			foreach (System.Object resC in availProtTable)
@@ -285,7 +286,7 @@ namespace com.obnetia.ontology.model
 		}
 		protected static void  findNavigationScores(Concept c)
 		{
-			if (c.Visited)
+			if (c.Visited || c.relations == null)
 				return ;
 			
 			c.Visited = true;
@@ -333,6 +334,8 @@ namespace com.obnetia.ontology.model
 		public static Concept[] findParentConcepts(Concept g, System.String name, System.String[] exclusionList)
 		{
 			Concept c = findConcept(g, name);
+			if (c == null)
+				return new Concept[0];
 			return findParentConcepts(g, c, exclusionList);
 		}
 		public static Concept[] findParentConcepts(Concept g, Concept c, System.String[] exclusionList)
@@ -355,7 +358,7 @@ namespace com.obnetia.ontology.model
 						}
 					}
 					if (!include)
-						break;
+						continue;
 				}
 				if (!availableConceptTable.ContainsKey(parC))
 					availableConceptTable.Add(parC, null);
@@ -413,7 +416,8 @@ namespace com.obnetia.ontology.model
 							for (int b = 0; b < trits.Length; b++)
 							{
 								System.String trit = trits[b];
-								g.accMapping.Add(trit, ac[a]);
+								if (!g.accMapping.ContainsKey(trit))
+									g.accMapping.Add(trit, ac[a]);
 							}
 						}
 					}

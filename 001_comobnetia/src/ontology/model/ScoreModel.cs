@@ -124,8 +124,8 @@ namespace com.obnetia.ontology.model {
 
         public Concept[] findChildConcepts(Concept startConcept) {
             ArrayList childArray = new ArrayList();
-            childArray.AddRange(getSubConcepts(startConcept));
-            // getSubConcepts lists a concept once per path that reaches it, and this hashtable
+            childArray.AddRange(getSubConcepts(startConcept, new Hashtable()));
+            // getSubConcepts lists a concept once per relation that reaches it, and this hashtable
             // keeps each one only once. For example, if A has scored relations to B and C, and B
             // has one to C, the walk gives B, C, C and A's score is 2.
             Hashtable tempHash = new Hashtable();
@@ -163,13 +163,14 @@ namespace com.obnetia.ontology.model {
         /// <summary>
         /// Recurse through the graph starting at Concept c
         /// and return an array containing all the concepts on a 
-        /// path starting at c.
+        /// path starting at c. Each concept is walked once, so that a cycle ends.
         /// </summary>
-        protected ArrayList getSubConcepts(Concept c) {
+        protected ArrayList getSubConcepts(Concept c, Hashtable walked) {
             ArrayList allcons = new ArrayList();
-            if (c.relations == null) {
+            if (c.relations == null || walked.ContainsKey(c)) {
                 return allcons;
             }
+            walked.Add(c, null);
             for (int i = 0; i < c.relations.Length; i++) {
                 // A relation counts only if it leads out of c to an existing target, is navigable
                 // and has one of the scored types; the target's own sub-concepts are then added by
@@ -179,7 +180,7 @@ namespace com.obnetia.ontology.model {
                     c.relations[i].IsNavigable &&
                     isScored(c.relations[i].RelationType)) {
                     allcons.Add(c.relations[i].toConcept);
-                    allcons.AddRange(getSubConcepts(c.relations[i].toConcept));
+                    allcons.AddRange(getSubConcepts(c.relations[i].toConcept, walked));
                 }
             }
             return allcons;
