@@ -232,7 +232,7 @@ namespace com.obnetia.dialogs {
                 // dialog later returns.
                 object[] item = (object[])selected.Tag;
                 string name = (string)item[0];
-                TextBoxDialog dialog = new TextBoxDialog();
+                using TextBoxDialog dialog = new TextBoxDialog();
                 // The current name goes in through LabelText, and the new name is read back from
                 // the same property when that dialog returns OK.
                 dialog.LabelText = name;

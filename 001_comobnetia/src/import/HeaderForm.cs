@@ -127,7 +127,7 @@ namespace com.obnetia.import
 				Button b = (Button)sender;
 				// Each header button carries its column index in Tag, set by the Headers setter.
 				int number = (int)b.Tag;
-				com.obnetia.dialogs.TextBoxDialog d = new com.obnetia.dialogs.TextBoxDialog();
+				using com.obnetia.dialogs.TextBoxDialog d = new com.obnetia.dialogs.TextBoxDialog();
 				d.TitleText="New Header";
 				d.LabelText=b.Text;
 				if(d.ShowDialog()==DialogResult.OK){
@@ -138,7 +138,8 @@ namespace com.obnetia.import
 						// The width is the measured text plus 14 pixels. The label goes 15 pixels
 						// right of it and the drop-down 15 pixels past the label, as in the
 						// Headers layout, but only this row is moved.
-						int width = (int)(base.CreateGraphics().MeasureString(headers[number],this.Font).Width)+14;
+						using Graphics g = base.CreateGraphics();
+						int width = (int)(g.MeasureString(headers[number],this.Font).Width)+14;
 						b.Size=new System.Drawing.Size(width,b.Height);
 						b.Invalidate();
 						equalLabel[number].Location=new System.Drawing.Point(width+15,equalLabel[number].Location.Y);
@@ -213,6 +214,7 @@ namespace com.obnetia.import
 					// Selects the stored role for this column in the drop-down.
 					cbs[i].Text=mappings[i];
 				}
+				g.Dispose();
 			}
 		}
 		/// <summary>

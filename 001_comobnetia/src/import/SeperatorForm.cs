@@ -75,15 +75,20 @@ namespace com.obnetia.import
 		protected string[] getLine(StreamReader sr)
 		{
 			string line=sr.ReadLine();
+			if(line==null)
+			{
+				return null;
+			}
 			string delimiter=",";
 			if(tabSeperated)
 			{
 				delimiter="\t";
 			}
 
-			int lastChar=0;
+			// lastChar starts just before the line, so that a delimiter at its start opens an empty first field.
+			int lastChar=-1;
 			int size=0;
-			while(lastChar!=-1)
+			while(lastChar!=-1 || size==0)
 			{
 				int newlc=line.IndexOf(delimiter,lastChar+1);
 				lastChar=newlc;
@@ -91,11 +96,11 @@ namespace com.obnetia.import
 			}
 			string[] ret=new String[size];
 			size=0;
-			lastChar=0;
-			while(lastChar!=-1)
+			lastChar=-1;
+			while(lastChar!=-1 || size==0)
 			{
 				int newlc=line.IndexOf(delimiter,lastChar+1);
-				int start=lastChar==0?0:lastChar+delimiter.Length;
+				int start=lastChar+delimiter.Length;
 				if(newlc!=-1)
 				{
 					ret[size]=line.Substring(start,newlc-start).Trim();
@@ -149,7 +154,7 @@ namespace com.obnetia.import
 		{
 			try
 			{
-				StreamReader read=File.OpenText(fileName);
+				using StreamReader read=File.OpenText(fileName);
 				Random r=new Random();
 				char delim=',';
 				if(tabSeperated)
@@ -159,7 +164,7 @@ namespace com.obnetia.import
 				
 				string targetFileName="target"+r.Next()+".txt";
 
-				StreamWriter outs=File.CreateText(targetFileName);
+				using StreamWriter outs=File.CreateText(targetFileName);
 
 				bool forward=true;
 
@@ -192,8 +197,10 @@ namespace com.obnetia.import
 					if(data==null)
 					{
 						forward=false;
+					}else
+					{
+						outs.WriteLine(data);
 					}
-					outs.WriteLine(data);					
 				}
 				read.Close();
 
@@ -245,7 +252,7 @@ namespace com.obnetia.import
 						if(File.Exists(fileName) )
 						{
 							FileInfo file=new FileInfo(fileName);
-							StreamReader read=File.OpenText(fileName);
+							using StreamReader read=File.OpenText(fileName);
 
 							colNames=getLine(read);
 							string[] firstLine;
@@ -273,6 +280,10 @@ namespace com.obnetia.import
 							for(int q=0;q<20;q++)
 							{
 								string[] l=getLine(read);
+								if(l==null)
+								{
+									break;
+								}
 								toAdd=listView1.Items.Add(l[0]);
 								if(blue)
 								{
@@ -294,6 +305,8 @@ namespace com.obnetia.import
 					}catch(Exception odbc)
 					{
 						Console.WriteLine(odbc.StackTrace);
+						// The outer handler offers to convert the file.
+						throw;
 					}
 				}catch(Exception)
 				{

@@ -44,18 +44,23 @@ using System.Runtime.Serialization.Formatters.Binary;
     /// <returns>True if succesful, else false.</returns>
     public static bool Serialize(Stream fout,string[] objectNames,object[] objects) {
       BinaryFormatter Bf=new BinaryFormatter();
+      bool ok=true;
       for (int i=0;i<objectNames.Length;i++) {
         Bf.Serialize(fout,objectNames[i]);
         try {
-          Bf.Serialize(fout,objects[i]);
+          // Written to the stream only once whole, so a failure leaves no partial object behind.
+          MemoryStream whole=new MemoryStream();
+          Bf.Serialize(whole,objects[i]);
+          whole.WriteTo(fout);
         }
         catch (Exception e) {
           System.Console.WriteLine("Unable to serialise "+objectNames[i]);
           System.Console.WriteLine(e.StackTrace);
           Bf.Serialize(fout,"ERROR");
+          ok=false;
         }
       }
-      return true;
+      return ok;
     }
 
     /// <summary>
@@ -77,13 +82,14 @@ using System.Runtime.Serialization.Formatters.Binary;
       object o;
       while (ok) {
         try {
+          s=null;
           s=(string)Bf.Deserialize(f);
           if (s==null) {
             ok=false;
             break;
           }
           o=Bf.Deserialize(f);
-          if (!(o is DummyObject) && !o.ToString().Equals("ERROR")) {
+          if (!(o is DummyObject) && !"ERROR".Equals(o)) {
             if (objh.ContainsKey(s)) {
               objh.Remove(s);
               objh.Add(s,o);
@@ -125,18 +131,20 @@ using System.Runtime.Serialization.Formatters.Binary;
       object o;
       while (ok) {
         try {
+          s=null;
           s=(string)Bf.Deserialize(f);
           if (s==null) {
             ok=false;
             break;
           }
           o=Bf.Deserialize(f);
-          tagarraylist.Add(s);
-          if (o is DummyObject || o.ToString().Equals("ERROR")) {
+          if (o is DummyObject || "ERROR".Equals(o)) {
             objh.Add(s,null);
           } else {
             objh.Add(s,o);
           }
+          // Listed only once its tag is in the table, so a repeated tag is skipped.
+          tagarraylist.Add(s);
           s=null;
         } catch (Exception) {
           // Otherwise ignore this... (it was not possible to deserialize a certain object)
@@ -174,10 +182,18 @@ using System.Runtime.Serialization.Formatters.Binary;
   /// or to DymmyObject if the classtype cannot be located.
   /// This is usefull if a serialised objects is continually
   /// renamed before serialisation.
+  /// Only this program's own types, and plain values, strings, Hashtables and ArrayLists
+  /// (or arrays of them) of the core library, are located; any other type reads as a DummyObject.
   /// </summary>
   public class GeneralAssemblyBinder : SerializationBinder {
     public override Type BindToType(string assemblyName, string typeName) {
       Type obj=Type.GetType(typeName);
+      Type element=obj;
+      while (element!=null && element.IsArray)
+        element=element.GetElementType();
+      if (element!=null && element.Assembly!=typeof(GeneralAssemblyBinder).Assembly && !(element.Assembly==typeof(object).Assembly
+          && (element.IsPrimitive || element==typeof(string) || element==typeof(object) || element==typeof(Hashtable) || element==typeof(ArrayList))))
+        obj=null;
       if (obj!=null) 
         return obj;
       obj=ReadEmbedded.getType(typeName);

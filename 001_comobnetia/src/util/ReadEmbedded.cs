@@ -25,6 +25,11 @@ namespace com.obnetia.util {
         protected static Hashtable typeTable = new Hashtable();
 
         /// <summary>
+        /// Maps a resource name to the assembly already loaded from it, so that it is loaded once.
+        /// </summary>
+        protected static Hashtable assemblyTable = new Hashtable();
+
+        /// <summary>
         /// Returns a type exported by an assembly that was loaded
         /// from an embedded resource, or null if it is unknown.
         /// </summary>
@@ -54,8 +59,8 @@ namespace com.obnetia.util {
         /// </summary>
         static private Assembly LoadComponentAssembly(object sender, ResolveEventArgs args) {
             Assembly CurrentAssembly = Assembly.GetExecutingAssembly();
-            // convert "name, Version=0.0.0.0,..." to "name"
-            string simpleLibName = args.Name.Substring(0, args.Name.IndexOf(','));
+            // convert "name, Version=0.0.0.0,..." or "name" to "name"
+            string simpleLibName = args.Name.Split(',')[0];
             string resourceLibName = getResourceLibName(simpleLibName, CurrentAssembly);
             // When no resource matches, the name is null, so streamFromResource returns null,
             // which tells the runtime the assembly is still unresolved.
@@ -71,14 +76,15 @@ namespace com.obnetia.util {
                 return null;
             simpleLibName += ".dll";
             string resourceLibName = null;
-            // Matching is a case-insensitive suffix compare on the whole resource name. A request
-            // for "Lib" therefore matches "X.lib.dll" and also "X.MyLib.dll", and when several
-            // resources match, the last one listed wins.
+            // Matching is a case-insensitive suffix compare on the whole resource name, starting
+            // at a dot or at the start. A request for "Lib" therefore matches "X.lib.dll" but not
+            // "X.MyLib.dll", and when several resources match, the last one listed wins.
             foreach (string whole in assembly.GetManifestResourceNames())
                 if (whole.Length >= simpleLibName.Length)
                     if (string.Compare(simpleLibName, 0,
                                        whole, whole.Length - simpleLibName.Length,
-                                       simpleLibName.Length, true /*ignore casing*/) == 0)
+                                       simpleLibName.Length, true /*ignore casing*/) == 0
+                        && (whole.Length == simpleLibName.Length || whole[whole.Length - simpleLibName.Length - 1] == '.'))
                         resourceLibName = whole;
             return resourceLibName;
         }
@@ -95,13 +101,16 @@ namespace com.obnetia.util {
 
             if (dllImageResourceName == null || assembly == null)
                 return null;
+            if (assemblyTable.ContainsKey(dllImageResourceName))
+                return (Assembly) assemblyTable[dllImageResourceName];
             // The whole resource is copied into a byte array sized from the stream's Length and
             // loaded from memory, so no file for the library needs to exist on disk.
-            Stream componentStream = assembly.GetManifestResourceStream(dllImageResourceName);
+            using Stream componentStream = assembly.GetManifestResourceStream(dllImageResourceName);
             long len = componentStream.Length;
             byte[] buffer = new byte[len];
             componentStream.Read(buffer, 0, (int) len);
             Assembly newAssembly = Assembly.Load(buffer);
+            assemblyTable.Add(dllImageResourceName, newAssembly);
             Type[] types = newAssembly.GetExportedTypes();
             for (int i = 0; i < types.Length; i++) {
                 // Hashtable.Add throws if a full type name is already present, so two loaded

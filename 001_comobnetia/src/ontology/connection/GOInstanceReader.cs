@@ -44,7 +44,7 @@ namespace com.obnetia.ontology.connection
           return false;
         }
 
-        StreamReader sr=new StreamReader(FileName);
+        using StreamReader sr=new StreamReader(FileName);
         bool go=true;
         int lineNo=0;
 

@@ -30,7 +30,7 @@ namespace com.obnetia.ontology.connection
 				if(Concept==null)
 					return false;
 				
-				StreamWriter sw =File.CreateText(FileName);
+				using StreamWriter sw =File.CreateText(FileName);
 				sw.WriteLine("GOACCESSION\tID\tDB\tEVIDENCE\tDESCRIPTION\tSCORE");
 				dumpConcept(Concept,sw,new Hashtable());
 				

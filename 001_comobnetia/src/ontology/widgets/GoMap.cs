@@ -306,9 +306,10 @@ namespace com.obnetia.ontology.widgets
 		protected void animateDelete(Relation rel)
 		{
 			ArrayList visible = new ArrayList();
-			foreach (VisibleRelationship vRel in this.visibleRelationships.Keys)
-				if (vRel.relation.Equals(rel))
-					visible.Add(vRel);
+			foreach (ArrayList relations in this.visibleRelationships.Values)
+				foreach (VisibleRelationship vRel in relations)
+					if (vRel.relation.Equals(rel))
+						visible.Add(vRel);
 		}
 
 		protected void doSelection(object sender, MouseEventArgs e){
@@ -372,9 +373,9 @@ namespace com.obnetia.ontology.widgets
 
 						//If we have arrows, than we have an infinte slope
 						if (this.conceptPoints[to][1] == this.conceptPoints[from][1])
-							distance = Math.Abs(this.conceptPoints[to][0]-e.X);
-						else if (this.conceptPoints[to][0] == this.conceptPoints[from][0])
 							distance = Math.Abs(this.conceptPoints[to][1]-e.Y);
+						else if (this.conceptPoints[to][0] == this.conceptPoints[from][0])
+							distance = Math.Abs(this.conceptPoints[to][0]-e.X);
 						else //Otherwise we can calculate a regular distance
 						{
 							double slope = (double)(this.conceptPoints[to][1]-this.conceptPoints[from][1])/(this.conceptPoints[to][0]-this.conceptPoints[from][0]);
@@ -823,7 +824,7 @@ namespace com.obnetia.ontology.widgets
 
 			if(this.Parent == null )
 			{
-				((Panel)sender).Resize -= parentHandler;
+				((Control)sender).Resize -= parentHandler;
 				return;
 			}
 			if ( this.CurrentConcept == null )
@@ -943,6 +944,7 @@ namespace com.obnetia.ontology.widgets
 					r = new RectangleF(drawX-(int)conceptSize.Width/2, drawY, conceptSize.Width, conceptSize.Height);
 					g.DrawString(concept, this.Font, textBrush, r);
 				}
+				greenpen.Dispose(); darkbluePen.Dispose(); textBrush.Dispose(); acap.Dispose();
 			}
 			g.DrawImage(this.dashBoardBmp, 0,0);
 		}
@@ -998,8 +1000,12 @@ namespace com.obnetia.ontology.widgets
 
 				if(replotData){
 
-					offScreenBmp = new Bitmap (base.Width, base.Height, this.CreateGraphics());
-					dashBoardBmp = new Bitmap (base.Width, base.Height, this.CreateGraphics());
+					// The previous images are released before they are drawn again.
+					if (offScreenBmp != null) { offScreenDC.Dispose(); offScreenBmp.Dispose(); dashBoardBmp.Dispose(); }
+					Graphics screen = this.CreateGraphics();
+					offScreenBmp = new Bitmap (base.Width, base.Height, screen);
+					dashBoardBmp = new Bitmap (base.Width, base.Height, screen);
+					screen.Dispose();
 					TextureBrush tbrDiag1 = new TextureBrush(bb);
 
 					Graphics dashBoardDC = Graphics.FromImage(this.dashBoardBmp);
@@ -1010,6 +1016,7 @@ namespace com.obnetia.ontology.widgets
 					dashBoardDC.FillEllipse(System.Drawing.Brushes.Black, 0, 0, base.Width, base.Height);
 					dashBoardDC.FillEllipse(System.Drawing.Brushes.Cyan, 4, 4, this.Width-8, this.Height-8);
 					this.dashBoardBmp.MakeTransparent(Color.Cyan);
+					dashBoardDC.Dispose(); tbrDiag1.Dispose();
 
 					this.recalculateGraph();
 					this.drawConcepts(this.visibleRelationships, offScreenDC);
@@ -1174,6 +1181,7 @@ namespace com.obnetia.ontology.widgets
 				}
 				
 				//Brushes to paint things
+				darkbluePen.Dispose(); textBrush.Dispose(); greenpen.Dispose();
 				darkbluePen = new Pen(darkBlue);
 				textBrush = new SolidBrush(tempNavy);
 				greenpen = new Pen(green);
@@ -1234,6 +1242,7 @@ namespace com.obnetia.ontology.widgets
 						g.FillRectangle(System.Drawing.Brushes.LightGray, r);
 					g.DrawString(visibleConcepts[from].name, this.Font, textBrush, r);
 				}
+				darkbluePen.Dispose(); textBrush.Dispose(); greenpen.Dispose();
 			}
 		}
 		protected void calculateConcept(Hashtable relationshipTable, ArrayList points, ArrayList vconcepts, Graphics g, Concept c, float radius, float xpos, float ypos, float startArc, float stopArc, int depth){

@@ -155,8 +155,8 @@ namespace com.obnetia.ontology.widgets
 			if( conceptModel != null )
 				conceptModel.removeConsumer(this);
 			conceptModel = cm;
-			cm.addConsumer(this);
 			if(conceptModel == null ) return;
+			cm.addConsumer(this);
 			TreeNode rootNode = new TreeNode(conceptModel.Concept.ToString());
 			if( scoreModel != null )
 				rootNode.Text = rootNode.Text + "(" +
@@ -219,14 +219,17 @@ namespace com.obnetia.ontology.widgets
 				{
 					if( lowestDepth == -1 )
 					{
-						lowestDepth = getDepth(root, cn);
+						lowestDepth = getDepth(cn, root);
 						nearest = cn;
 					}
 					else
 					{
-						int depth = getDepth(root,cn);
+						int depth = getDepth(cn,root);
 						if( depth!= -1 && depth < lowestDepth)
+						{
+							lowestDepth = depth;
 							nearest = cn;
+						}
 					}
 				}
 			}
@@ -240,6 +243,8 @@ namespace com.obnetia.ontology.widgets
 				if( args.Concept == conceptModel.Concept )
 				{
 					treeView1.Nodes[0].Text = args.Concept.name;
+					if( scoreModel != null )
+						treeView1.Nodes[0].Text += "(" + scoreModel.getScore(args.Concept) + ")";
 					return;
 				}
 				else
@@ -265,7 +270,11 @@ namespace com.obnetia.ontology.widgets
 				try
 				{
 					if( ((Relation)tn.Tag).toConcept.Equals(con) )
+					{
 						tn.Text = con.name;
+						if( scoreModel != null )
+							tn.Text += "(" + scoreModel.getScore(con) + ")";
+					}
 				}catch (Exception e)
 				{
 				}
@@ -362,6 +371,8 @@ namespace com.obnetia.ontology.widgets
 				{
 					components.Dispose();
 				}
+				hasItemsFont.Dispose();
+				hasNoItemsFont.Dispose();
 			}
 			base.Dispose( disposing );
 		}

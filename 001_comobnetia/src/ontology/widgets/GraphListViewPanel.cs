@@ -405,6 +405,9 @@ namespace com.obnetia.ontology.widgets
 				if(components != null) {
 					components.Dispose();
 				}
+				UNDERLINEDFONT.Dispose();
+				if(this.selectionModel != null) this.selectionModel.removeConsumer( (IOntologyBrowser)this );
+				if(this.conceptModel != null) this.conceptModel.removeConsumer( (IOntologyBrowser)this );
 			}
 			base.Dispose( disposing );
 		}

@@ -246,7 +246,8 @@ namespace com.obnetia.ontology.widgets{
 
                 ClassifiedInstance c = currentConcept.instances[0];
                 for (int i = 0; i < currentConcept.instances.Length; i++) {
-                    if (currentConcept.instances[i].productInstance.classifiedInstances.Length > 1) {
+                    if (currentConcept.instances[i].productInstance.classifiedInstances != null
+                        && currentConcept.instances[i].productInstance.classifiedInstances.Length > 1) {
                         c = currentConcept.instances[i];
                         break;
                     }
@@ -299,6 +300,9 @@ namespace com.obnetia.ontology.widgets{
 			{
 				if(components != null)
 					components.Dispose();
+				UNDERLINEDFONT.Dispose();
+				if (selectionModel != null) selectionModel.removeConsumer(this);
+				if (conceptModel != null) conceptModel.removeConsumer(this);
 			}
 			base.Dispose( disposing );
 		}

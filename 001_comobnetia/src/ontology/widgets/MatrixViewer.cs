@@ -249,6 +249,7 @@ namespace com.obnetia.ontology.widgets
             for (int i = 0; i < CurrentConcept.instances.Length; i++)
             {
                 ClassifiedInstance ci = CurrentConcept.instances[i];
+                matrix3 = (Hashtable)elementTable[CurrentConcept];
                 if (!matrix3.ContainsKey(ci.productInstance.ToString()))
                 {
                     matrix3.Add(ci.productInstance.ToString(), new bool[] { true });
@@ -389,7 +390,7 @@ namespace com.obnetia.ontology.widgets
         {
             if (Parent == null)
             {
-                ((Panel)sender).Resize -= parentHandler;
+                ((Control)sender).Resize -= parentHandler;
                 return;
             }
 
@@ -846,6 +847,12 @@ namespace com.obnetia.ontology.widgets
                         }
                          
                     }
+                    else
+                    {
+                        // Off a coloured cell, a click no longer picks the last one shown.
+                        lastGeneToolTip = -1;
+                        lastOntToolTip = -1;
+                    }
                 }
                 catch (Exception)
                 {
@@ -882,7 +889,7 @@ namespace com.obnetia.ontology.widgets
             {
                 tox = this.ontNames.Length + xOffset;
             }
-            doDraw(CreateGraphics());
+            using (Graphics g = CreateGraphics()) doDraw(g);
         }
 
 
@@ -1026,7 +1033,7 @@ namespace com.obnetia.ontology.widgets
                 }
 
 
-                doDraw(CreateGraphics());
+                using (Graphics g = CreateGraphics()) doDraw(g);
 
                 
             }

@@ -1,11 +1,12 @@
 /*
  * Searches all concepts of a ConceptModel for text typed by the user, and picking a result selects
- * that concept. The Search button disables itself and runs search on a new thread. The search
+ * that concept. The Search button disables itself and starts search on a new thread, which hands it
+ * to the dialog's own thread, where the controls live, so that searches never overlap. The search
  * matches case-insensitively against names and, if that box is checked, definitions; it ranks each
  * hit by how closely it matched, sorts by rank and fills the result list with alternating row
- * colours. Reset sets abortThread, which search checks between steps so that a running search
- * stops early, and every exit path re-enables the button. Selecting a row passes its concept to
- * selectionModel.
+ * colours. Reset sets abortThread, which search checks between steps so that a search started
+ * before it ends early, and every exit path re-enables the button. Selecting a row passes its
+ * concept to selectionModel.
  */
 using System;
 using System.Timers;
@@ -53,6 +54,10 @@ namespace com.obnetia.ontology.widgets {
         private Color oddColor = Color.LightGray;
 
         protected void search() {
+            if (InvokeRequired) {
+                Invoke(new MethodInvoker(search));
+                return;
+            }
             // Results of the previous search are cleared before any early return, so an aborted or
             // empty search leaves the list empty.
             resultListView.Items.Clear();

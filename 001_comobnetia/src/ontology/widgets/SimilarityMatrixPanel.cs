@@ -256,6 +256,7 @@ namespace com.obnetia.ontology.widgets
                     selectedCells = new bool[RelatedMatrix.GetLength(0), RelatedMatrix.GetLength(1)];
 
                     selectedColumns[i] = true;
+                    if (columnSelectionHandler != null) this.columnSelectionHandler(this, EventArgs.Empty);
                 }
                 else if (args.Y > yoffset && args.Y < (GridHeight + yoffset)
                         && args.X > xoffset && args.X < (GridWidth + xoffset)
@@ -291,7 +292,7 @@ namespace com.obnetia.ontology.widgets
         {
             if (Parent == null)
             {
-                ((System.Windows.Forms.Panel)sender).Resize -= parentHandler;
+                ((System.Windows.Forms.Control)sender).Resize -= parentHandler;
                 return;
             }
             calcMinDimensions(this.Width,this.Height);
@@ -445,6 +446,7 @@ namespace com.obnetia.ontology.widgets
                 HatchStyle.DiagonalCross,
                 Color.Gray,
                 Color.DarkGray);
+            hshBrush.Dispose();
             hshBrush = shBrush;
             offset2 = 0;
             offset = 0;
@@ -570,7 +572,7 @@ namespace com.obnetia.ontology.widgets
 
                 offset += GridYScores[i];
             }
-
+            hselectedBrush.Dispose(); colBrush.Dispose(); shBrush.Dispose(); sselectedBrush.Dispose();
         }
 
         public void initCalc()
@@ -591,7 +593,7 @@ namespace com.obnetia.ontology.widgets
             {
                 ProductInstance ir=CurrentConcept.instances[i].productInstance;
 
-                if (ir.classifiedInstances.Length > 1)
+                if (ir.classifiedInstances != null && ir.classifiedInstances.Length > 1)
                 {
                     relIList.Add(CurrentConcept.instances[i]);
 
@@ -669,12 +671,14 @@ namespace com.obnetia.ontology.widgets
                 YLabels = new string[RelatedInstances.Length];
                 for (int i = 0; i < yScores.Length; i++)
                 {
-                    yScores[i] = 100 / RelatedInstances[i].productInstance.classifiedInstances.Length;
+                    yScores[i] = 100f / RelatedInstances[i].productInstance.classifiedInstances.Length;
                     this.YLabels[i] = RelatedInstances[i].productInstance + " (" +
                                         RelatedInstances[i].productInstance.classifiedInstances.Length + ")";
                 }
 
-                this.calcMinDimensions(((System.Windows.Forms.Panel)this.Parent).Size.Width, ((System.Windows.Forms.Panel)this.Parent).Size.Height);
+                // Without a parent yet, the matrix is sized to itself until one resizes it.
+                Size hostSize = this.Parent == null ? this.Size : this.Parent.Size;
+                this.calcMinDimensions(hostSize.Width, hostSize.Height);
                 int myHeight = this.Height;
                 int myWidth = this.Width;
                 if (this.Height > this.minHeight) myHeight = minHeight;

@@ -121,6 +121,7 @@ namespace com.obnetia.ontology.widgets
 				og.FillRectangle(System.Drawing.Brushes.Cyan,0,0,this.Width,this.Height);
 				og.FillRectangle(System.Drawing.Brushes.LightGray,this.newRectangle);
 				og.FillRectangle(System.Drawing.Brushes.Cyan,this.oldRectangle);
+				og.Dispose();
 				this.OverLayBitmap.MakeTransparent(System.Drawing.Color.Cyan);
 				g.FillRectangle(System.Drawing.Brushes.White,0,0,this.Width,this.Height);
 				g.DrawImage(this.offScreenBmp,0,0);
@@ -131,6 +132,12 @@ namespace com.obnetia.ontology.widgets
 
 		protected void doDraw(System.Drawing.Graphics g) {
 			if(replotData.Equals(true)) {
+				if(this.offScreenBmp != null) {
+					this.offScreenDC.Dispose();
+					this.offScreenBmp.Dispose();
+				}
+				// The rectangles are laid out anew, so earlier selected indices no longer hold.
+				this.selectedItems = null;
 				this.offScreenBmp = new System.Drawing.Bitmap(this.Width,this.Height,g);
 				this.offScreenDC = System.Drawing.Graphics.FromImage(this.offScreenBmp);
 				offScreenDC.FillRectangle(System.Drawing.Brushes.LightGray,0,0,this.Width,this.Height);
@@ -495,7 +502,7 @@ namespace com.obnetia.ontology.widgets
 
 		public void ParentOnResize(object sender, EventArgs e) {
 			if(this.Parent == null) {
-				((Panel)sender).Resize -= this.parentHandler;
+				((Control)sender).Resize -= this.parentHandler;
 				return;
 			}
 			int heightMinSize = 300;
