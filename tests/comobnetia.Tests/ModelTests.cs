@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using com.obnetia.ontology.connection;
 using com.obnetia.ontology.model;
 using com.obnetia.util;
@@ -78,6 +79,18 @@ namespace com.obnetia.Tests
 		}
 
 		[Fact]
+		public void DefinitionsOverSeveralLinesKeepEveryLine()
+		{
+			string obo = Data.Temp("multi.obo");
+			File.WriteAllText(obo, "[Term]\nid: GO:1\nname: a\nnamespace: n\ndef: \"The breakdown of \\\nsugars into \\\nglucose.\" [GOC:x]\n\n" +
+				"[Term]\nid: GO:2\nname: b\nnamespace: n\nis_a: GO:1\n");
+			OBOReader reader = new OBOReader();
+			reader.FileName = obo;
+			reader.Init();
+			Assert.Equal("\"The breakdown of sugars into glucose.\" [GOC:x]", reader.MetaInformation.Single().Concept.definition);
+		}
+
+		[Fact]
 		public void CacheIsReadWhileNewerThanTheOntology()
 		{
 			string obo = Data.Temp("go.obo");
@@ -146,8 +159,37 @@ namespace com.obnetia.Tests
 		}
 	}
 
+	public class ConceptTests
+	{
+		[Fact]
+		public void ParentsLeaveOutOnlyTheExcludedNames()
+		{
+			Concept root = Data.Namespace("biological_process").Concept;
+			Assert.Equal(new[] {"biological_process", "cell growth", "glycolysis", "metabolism"},
+				Concept.findParentConcepts(root, "glycolysis", new[] {"sugar metabolism"}).Select(c => c.name).OrderBy(n => n));
+			Assert.Empty(Concept.findParentConcepts(root, "no such term", null));
+		}
+	}
+
 	public class ScoreModelTests
 	{
+		[Fact]
+		public void RelationScoresEndOnACycle()
+		{
+			string obo = Data.Temp("cycle.obo");
+			File.WriteAllText(obo, "[Term]\nid: GO:1\nname: root\nnamespace: n\n\n[Term]\nid: GO:2\nname: a\nnamespace: n\nis_a: GO:1\nis_a: GO:3\n\n" +
+				"[Term]\nid: GO:3\nname: b\nnamespace: n\nis_a: GO:2\n");
+			OBOReader reader = new OBOReader();
+			reader.FileName = obo;
+			reader.Init();
+			ConceptMetaInformation meta = reader.MetaInformation.Single();
+			ConceptModel model = new ConceptModel(meta);
+			ScoreModel scores = new ScoreModel(model);
+			scores.ScoredRelationTypes = meta.RelationTypes;
+			Assert.Equal(2, scores.getScore(model.Concept));
+			Assert.Equal(2, scores.getScore(Data.Find(model, "a")));
+		}
+
 		[Fact]
 		public void RelationScoresCountDistinctNavigableDescendantsOfScoredTypes()
 		{
@@ -232,6 +274,18 @@ namespace com.obnetia.Tests
 		[Serializable]
 		public class UnknownToTheReader { public string Value = "x"; }
 
+		public class NotSerializable { }
+
+		[Serializable]
+		public class HalfSerializable { public string Before = "written"; public NotSerializable After = new NotSerializable(); }
+
+		static T WithinSeconds<T>(Func<T> read)
+		{
+			Task<T> task = Task.Run(read);
+			Assert.True(task.Wait(10000), "the read did not end");
+			return task.Result;
+		}
+
 		[Fact]
 		public void TaggedObjectsComeBackByTagAndUnknownTypesComeBackEmpty()
 		{
@@ -250,6 +304,32 @@ namespace com.obnetia.Tests
 			object[][] all = FileFormat.DeSerialize(stream);
 			Assert.Equal(new[] {"names", "unknown", "table"}, all.Select(pair => (string)pair[0]));
 			Assert.Null(all[1][1]);
+
+			stream = new MemoryStream();
+			FileFormat.Serialize(stream, new[] {"builder"}, new object[] {new System.Text.StringBuilder("core type")});
+			stream.Position = 0;
+			Assert.Null(FileFormat.DeSerialize(stream, new[] {"builder"})[0]);
+		}
+
+		[Fact]
+		public void FailedWritesAndCutStreamsLeaveTheOtherObjectsReadable()
+		{
+			MemoryStream stream = new MemoryStream();
+			Assert.False(FileFormat.Serialize(stream, new[] {"half", "names", "names", "table"},
+				new object[] {new HalfSerializable(), new[] {"a"}, new[] {"b"}, new Hashtable()}));
+			stream.Position = 0;
+			object[][] all = WithinSeconds(() => FileFormat.DeSerialize(stream));
+			Assert.Equal(new[] {"half", "names", "table"}, all.Select(pair => (string)pair[0]));
+			Assert.Null(all[0][1]);
+			Assert.Equal(new[] {"a"}, (string[])all[1][1]);
+
+			stream.SetLength(stream.Length - 5);
+			stream.Position = 0;
+			object[] read = WithinSeconds(() => FileFormat.DeSerialize(stream, new[] {"names", "table"}));
+			Assert.Equal(new[] {"b"}, (string[])read[0]);
+			Assert.Null(read[1]);
+			stream.Position = 0;
+			Assert.Equal(new[] {"half", "names"}, WithinSeconds(() => FileFormat.DeSerialize(stream)).Select(pair => (string)pair[0]));
 		}
 
 		[Fact]
@@ -260,6 +340,9 @@ namespace com.obnetia.Tests
 				new ResolveEventArgs("com.obnetia.ontology, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null")});
 			Assert.Equal("com.obnetia.ontology", library.GetName().Name);
 			Assert.Same(library, ReadEmbedded.getType("com.obnetia.ontology.model.Concept").Assembly);
+			Assert.Same(library, resolve.Invoke(null, new object[] {null,
+				new ResolveEventArgs("com.obnetia.ontology, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null")}));
+			Assert.Same(library, resolve.Invoke(null, new object[] {null, new ResolveEventArgs("com.obnetia.ontology")}));
 			Assert.Null(resolve.Invoke(null, new object[] {null, new ResolveEventArgs("nothing.embedded, Version=1.0.0.0")}));
 		}
 	}

@@ -215,6 +215,7 @@ namespace com.obnetia.Tests
 			Assert.Equal(System.Drawing.Color.LightGray, window.treeViewer.getTreeNode(rel, ((TreeView)window.treeViewer.Controls[0]).Nodes[0]).ForeColor);
 			Assert.Equal(1, window.scoreModel.getScore(Concept("metabolism")));
 			Assert.DoesNotContain(Concept("sugar metabolism"), (Concept[])Field(window.goMap, "visibleConcepts"));
+			window.goMap.deleteRelation(rel);
 
 			sugar.Checked = true;
 			window.goMap.Refresh();
@@ -243,6 +244,15 @@ namespace com.obnetia.Tests
 			System.Collections.ArrayList rectangles = (System.Collections.ArrayList)Field(window.subSetViewer, "rectangleList");
 			System.Collections.ArrayList concepts = (System.Collections.ArrayList)Field(window.subSetViewer, "conceptList");
 			System.Drawing.Rectangle r = (System.Drawing.Rectangle)rectangles[concepts.IndexOf(Concept("cell growth"))];
+			Mouse(window.subSetViewer, "OnMouseUp", r.X + 2, r.Y + 2, 1);
+			window.Menu.MenuItems[3].MenuItems[1].PerformClick();
+			window.subSetViewer.Refresh();
+			Assert.Null(Field(window.subSetViewer, "selectedItems"));
+			window.Menu.MenuItems[3].MenuItems[0].PerformClick();
+			window.subSetViewer.Refresh();
+			rectangles = (System.Collections.ArrayList)Field(window.subSetViewer, "rectangleList");
+			concepts = (System.Collections.ArrayList)Field(window.subSetViewer, "conceptList");
+			r = (System.Drawing.Rectangle)rectangles[concepts.IndexOf(Concept("cell growth"))];
 			Mouse(window.subSetViewer, "OnMouseUp", r.X + 2, r.Y + 2, 1);
 			Mouse(window.subSetViewer, "OnMouseDown", r.X + 2, r.Y + 2, 2);
 			Assert.Equal("cell growth", window.subSetViewer.currentConcept.name);
@@ -296,6 +306,21 @@ namespace com.obnetia.Tests
 		}
 
 		[Fact]
+		public void WizardPreviewShowsEmptyFirstFieldsBlankLinesAndShortFiles()
+		{
+			string file = Data.Temp("short.txt");
+			File.WriteAllText(file, "ID\tDB\tGO ID\n\tUniProt\tGO:0000004\n\nP2\tUniProt\tGO:0000005\n");
+			using (SeperatorForm form = new SeperatorForm())
+			{
+				form.FileName = file;
+				ListView preview = Find<ListView>(form, "listView1");
+				Assert.Equal(3, preview.Columns.Count);
+				Assert.Equal(new[] {"|UniProt|GO:0000004", "", "P2|UniProt|GO:0000005"}, preview.Items.Cast<ListViewItem>()
+					.Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))));
+			}
+		}
+
+		[Fact]
 		public void SimilarityCellListsItsProductsAndDoubleClickSelectsTheTerm()
 		{
 			window.selectionModel.setSelection(Concept("sugar metabolism"));
@@ -313,6 +338,11 @@ namespace com.obnetia.Tests
 			Mouse(similarity, "OnMouseDown", x, y, 2);
 			Assert.Equal("glycolysis", window.CurrentConcept.name);
 			Assert.Equal("glycolysis(0)", SelectedTreeNode().Text);
+
+			bool columnSelected = false;
+			similarity.columnSelectionHandler += delegate { columnSelected = true; };
+			Mouse(similarity, "OnMouseUp", 31, 25, 1);
+			Assert.True(columnSelected && similarity.selectedColumns[0]);
 		}
 
 		[Fact]
@@ -329,6 +359,21 @@ namespace com.obnetia.Tests
 			Assert.Equal(new[] {true, true, true}, matrix.selectedGeneNames);
 			Assert.Equal(new[] {true, true, true, true}, matrix.selectedOntologyTerms);
 
+			System.Drawing.Bitmap cells = (System.Drawing.Bitmap)Field(matrix, "offScreenBmp");
+			var grid = Enumerable.Range(0, matrix.ontNames.Length).SelectMany(i => Enumerable.Range(0, matrix.geneNames.Length).Select(j => new[] {30 + i, 30 + j}));
+			int[] full = grid.First(p => cells.GetPixel(p[0], p[1]).ToArgb() != matrix.backgroundColor.ToArgb());
+			int[] empty = grid.First(p => cells.GetPixel(p[0], p[1]).ToArgb() == matrix.backgroundColor.ToArgb());
+			Mouse(matrix, "OnMouseMove", full[0], full[1], 0);
+			Mouse(matrix, "OnMouseMove", empty[0], empty[1], 0);
+			Mouse(matrix, "OnMouseDown", empty[0], empty[1], 1);
+			Mouse(matrix, "OnMouseUp", empty[0], empty[1], 1);
+			Assert.DoesNotContain(true, matrix.selectedGeneNames);
+
+			window.selectionModel.setSelection(Concept("sugar metabolism"));
+			matrix.init2();
+			Assert.Equal(2, ((System.Collections.Hashtable)((System.Collections.Hashtable)Field(matrix, "matrix"))["sugar metabolism"]).Count);
+			window.selectionModel.setSelection(Concept("metabolism"));
+
 			MenuItem type = matrix.ContextMenu.MenuItems[0];
 			type.PerformClick();
 			matrix.Refresh();
@@ -342,6 +387,7 @@ namespace com.obnetia.Tests
 			SearchForConceptsDialog dialog = window.searchDialog;
 			Import();
 			Assert.True(dialog.Enabled);
+			Control.CheckForIllegalCrossThreadCalls = true;
 			Func<string, bool, string[]> search = (text, definitions) => {
 				Find<TextBox>(dialog, "textBox1").Text = text;
 				Find<CheckBox>(dialog, "conceptDefinitionBox").Checked = definitions;
@@ -356,6 +402,7 @@ namespace com.obnetia.Tests
 			search("sugar", true);
 			Find<ListView>(dialog, "resultListView").Items[0].Selected = true;
 			Assert.Equal("sugar metabolism", window.CurrentConcept.name);
+			Control.CheckForIllegalCrossThreadCalls = false;
 		}
 
 		[Fact]
