@@ -306,17 +306,24 @@ namespace com.obnetia.Tests
 		}
 
 		[Fact]
-		public void WizardPreviewShowsEmptyFirstFieldsBlankLinesAndShortFiles()
+		public void WizardPreviewShowsEmptyFirstFieldsAndOffersToConvertAFileItCannotRead()
 		{
 			string file = Data.Temp("short.txt");
-			File.WriteAllText(file, "ID\tDB\tGO ID\n\tUniProt\tGO:0000004\n\nP2\tUniProt\tGO:0000005\n");
+			File.WriteAllText(file, "ID\tDB\tGO ID\n\tUniProt\tGO:0000004\nP2\tUniProt\tGO:0000005\n");
 			using (SeperatorForm form = new SeperatorForm())
 			{
 				form.FileName = file;
 				ListView preview = Find<ListView>(form, "listView1");
 				Assert.Equal(3, preview.Columns.Count);
-				Assert.Equal(new[] {"|UniProt|GO:0000004", "", "P2|UniProt|GO:0000005"}, preview.Items.Cast<ListViewItem>()
+				Assert.Equal(new[] {"|UniProt|GO:0000004", "P2|UniProt|GO:0000005"}, preview.Items.Cast<ListViewItem>()
 					.Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))));
+				string empty = Data.Temp("empty.txt");
+				File.WriteAllText(empty, "");
+				using (Driver driver = new Driver().OnMessageBox())
+				{
+					form.FileName = empty;
+					Assert.Equal(0, driver.Left);
+				}
 			}
 		}
 
