@@ -33,6 +33,16 @@ namespace com.obnetia.Tests
 			return reader.MetaInformation.First(m => m.Concept != null && m.Concept.name == root);
 		}
 
+		/// Reads an ontology of one namespace from the given OBO text.
+		public static ConceptMetaInformation ReadOne(string obo)
+		{
+			OBOReader reader = new OBOReader();
+			reader.FileName = Temp("one.obo");
+			File.WriteAllText(reader.FileName, obo);
+			reader.Init();
+			return reader.MetaInformation.Single();
+		}
+
 		public static Concept Find(ConceptModel model, string name)
 		{
 			return Concept.findConcept(model.Concept, name);
@@ -81,13 +91,9 @@ namespace com.obnetia.Tests
 		[Fact]
 		public void DefinitionsOverSeveralLinesKeepEveryLine()
 		{
-			string obo = Data.Temp("multi.obo");
-			File.WriteAllText(obo, "[Term]\nid: GO:1\nname: a\nnamespace: n\ndef: \"The breakdown of \\\nsugars into \\\nglucose.\" [GOC:x]\n\n" +
+			ConceptMetaInformation meta = Data.ReadOne("[Term]\nid: GO:1\nname: a\nnamespace: n\ndef: \"The breakdown of \\\nsugars into \\\nglucose.\" [GOC:x]\n\n" +
 				"[Term]\nid: GO:2\nname: b\nnamespace: n\nis_a: GO:1\n");
-			OBOReader reader = new OBOReader();
-			reader.FileName = obo;
-			reader.Init();
-			Assert.Equal("\"The breakdown of sugars into glucose.\" [GOC:x]", reader.MetaInformation.Single().Concept.definition);
+			Assert.Equal("\"The breakdown of sugars into glucose.\" [GOC:x]", meta.Concept.definition);
 		}
 
 		[Fact]
@@ -175,13 +181,8 @@ namespace com.obnetia.Tests
 		[Fact]
 		public void RelationScoresEndOnACycle()
 		{
-			string obo = Data.Temp("cycle.obo");
-			File.WriteAllText(obo, "[Term]\nid: GO:1\nname: root\nnamespace: n\n\n[Term]\nid: GO:2\nname: a\nnamespace: n\nis_a: GO:1\nis_a: GO:3\n\n" +
+			ConceptMetaInformation meta = Data.ReadOne("[Term]\nid: GO:1\nname: root\nnamespace: n\n\n[Term]\nid: GO:2\nname: a\nnamespace: n\nis_a: GO:1\nis_a: GO:3\n\n" +
 				"[Term]\nid: GO:3\nname: b\nnamespace: n\nis_a: GO:2\n");
-			OBOReader reader = new OBOReader();
-			reader.FileName = obo;
-			reader.Init();
-			ConceptMetaInformation meta = reader.MetaInformation.Single();
 			ConceptModel model = new ConceptModel(meta);
 			ScoreModel scores = new ScoreModel(model);
 			scores.ScoredRelationTypes = meta.RelationTypes;
