@@ -74,7 +74,11 @@ namespace com.obnetia.Tests
 			Application.DoEvents();
 		}
 
-		public void Dispose() { window.Dispose(); }
+		public void Dispose()
+		{
+			Control.CheckForIllegalCrossThreadCalls = false;
+			window.Dispose();
+		}
 
 		static T Find<T>(Control root, string name) where T : Control
 		{
@@ -409,7 +413,6 @@ namespace com.obnetia.Tests
 			search("sugar", true);
 			Find<ListView>(dialog, "resultListView").Items[0].Selected = true;
 			Assert.Equal("sugar metabolism", window.CurrentConcept.name);
-			Control.CheckForIllegalCrossThreadCalls = false;
 		}
 
 		[Fact]
