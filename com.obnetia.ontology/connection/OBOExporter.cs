@@ -75,7 +75,7 @@ namespace com.obnetia.ontology.connection
 			
 			for (int a = 0; a < cc.relations.Length; a++)
 			{
-				if (cc.relations[a].IsNavigable && (object) cc.relations[a].fromConcept == cc)
+				if (cc.relations[a].IsNavigable && cc.relations[a].fromConcept == cc)
 				{
 					dumpConcept(cc.relations[a].toConcept, swriter, visitedTable);
 				}

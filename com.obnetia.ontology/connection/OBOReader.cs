@@ -42,19 +42,19 @@ namespace com.obnetia.ontology.connection
 		public static ConceptMetaInformation[] loadFromFile(System.String fName, System.String cName)
 		{
 			bool cacheExist = false;
-			bool specialFileExist = false;
+			bool ontologyFileExist = false;
 			
 			if (System.IO.File.Exists(cName))
 				cacheExist = true;
 			if (System.IO.File.Exists(fName))
-				specialFileExist = true;
-			if (specialFileExist)
+				ontologyFileExist = true;
+			if (ontologyFileExist)
 			{
 				if (cacheExist)
 				{
-					FileInfo cacheFile = new FileInfo(fName);
-					FileInfo specialFile = new FileInfo(cName);
-					if (cacheFile.LastWriteTime.CompareTo(specialFile.LastWriteTime) > 0)
+					FileInfo ontologyFile = new FileInfo(fName);
+					FileInfo cacheFile = new FileInfo(cName);
+					if (ontologyFile.LastWriteTime.CompareTo(cacheFile.LastWriteTime) > 0)
 						cacheExist = false;
 				}
 			}
@@ -85,7 +85,7 @@ namespace com.obnetia.ontology.connection
 				}
 			}
 			
-			if (specialFileExist)
+			if (ontologyFileExist)
 			{
 				OBOReader fp = new OBOReader();
 				fp.FileName = fName;
@@ -153,12 +153,12 @@ namespace com.obnetia.ontology.connection
 				{
 					if (line.StartsWith("default-namespace:"))
 					{
-						System.String[] ss1 = new System.String[2];
-						ss1[0] = line.Substring(0, (System.Math.Min(line.Length, line.IndexOf(":"))) - (0));
-						ss1[0] = ss1[0].Trim().ToLower();
-						ss1[1] = line.Substring(line.IndexOf(":") + 1);
-						ss1[1] = ss1[1].Trim();
-						nspace = ss1[1];
+						System.String[] parts = new System.String[2];
+						parts[0] = line.Substring(0, System.Math.Min(line.Length, line.IndexOf(":")));
+						parts[0] = parts[0].Trim().ToLower();
+						parts[1] = line.Substring(line.IndexOf(":") + 1);
+						parts[1] = parts[1].Trim();
+						nspace = parts[1];
 					}
 					else if (line.ToLower().StartsWith("[term]"))
 					{
@@ -170,7 +170,7 @@ namespace com.obnetia.ontology.connection
 					{
 						currentTerm = null;
 					}
-                        else if (FULLPARSE && multiLineOn != false)
+                        else if (FULLPARSE && multiLineOn)
                         {
                             multiLineOn = false;
                             if (line.EndsWith("\\"))
@@ -186,7 +186,7 @@ namespace com.obnetia.ontology.connection
                         else if (currentTerm != null)
                         {
                             System.String[] parts = new System.String[2];
-                            parts[0] = line.Substring(0, (System.Math.Min(line.Length, line.IndexOf(":"))) - (0));
+                            parts[0] = line.Substring(0, System.Math.Min(line.Length, line.IndexOf(":")));
                             parts[0] = parts[0].Trim().ToLower();
                             parts[1] = line.Substring(line.IndexOf(":") + 1);
                             parts[1] = parts[1].Trim();
@@ -200,7 +200,7 @@ namespace com.obnetia.ontology.connection
                                 {
                                     multiLineOn = true;
                                     mlStrBuilder = new StringBuilder();
-                                    System.String tmpLine = parts[1].Substring(0, (System.Math.Min(parts[1].Length, parts[1].LastIndexOf("\\"))) - (0));
+                                    System.String tmpLine = parts[1].Substring(0, System.Math.Min(parts[1].Length, parts[1].LastIndexOf("\\")));
 
                                     tmpLine = tmpLine.Replace("\\", "");
 
@@ -231,7 +231,7 @@ namespace com.obnetia.ontology.connection
                             }
                             else if (parts[0].StartsWith("relationship"))
                             {
-                                System.String relname = parts[1].Substring(0, (System.Math.Min(parts[1].Length, parts[1].IndexOf(" ")) - (0)));
+                                System.String relname = parts[1].Substring(0, System.Math.Min(parts[1].Length, parts[1].IndexOf(" ")));
                                 relname = relname.Trim();
                                 System.String acc = parts[1].Substring(parts[1].IndexOf(" ") + 1).Trim();
                                 if (currentTerm.Relationships == null)

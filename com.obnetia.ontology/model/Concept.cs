@@ -119,7 +119,7 @@ namespace com.obnetia.ontology.model
 			walked.Add(c, null);
 			for (int a = 0; a < c.relations.Length; a++)
 			{
-				if (c.relations[a].toConcept != null && (object) c.relations[a].fromConcept == c && c.relations[a].IsNavigable)
+				if (c.relations[a].toConcept != null && c.relations[a].fromConcept == c && c.relations[a].IsNavigable)
 				{
 					retSet.Add(c.relations[a].toConcept);
 					retSet.AddRange(getSubConcepts(c.relations[a].toConcept, walked));
@@ -175,15 +175,15 @@ namespace com.obnetia.ontology.model
 				retCollection = new System.Collections.ArrayList();
 				for (int a = 0; a < c.relations.Length; a++)
 				{
-					if (c.relations[a].fromConcept != null && (object) c.relations[a].toConcept == c && c.relations[a].IsNavigable && conceptTable.ContainsKey(c.relations[a].fromConcept.acc))
-						retCollection.Add((System.String) c.relations[a].fromConcept.acc);
+					if (c.relations[a].fromConcept != null && c.relations[a].toConcept == c && c.relations[a].IsNavigable && conceptTable.ContainsKey(c.relations[a].fromConcept.acc))
+						retCollection.Add(c.relations[a].fromConcept.acc);
 				}
 			}
 			else
 			{
 				for (int a = 0; a < c.relations.Length; a++)
 				{
-					if (c.relations[a].fromConcept != null && (object) c.relations[a].toConcept == c && c.relations[a].IsNavigable)
+					if (c.relations[a].fromConcept != null && c.relations[a].toConcept == c && c.relations[a].IsNavigable)
 					{
 						System.Collections.ArrayList found = findClosestConcept(c.relations[a].fromConcept, conceptTable, visitedTable, depth - 1);
 						if (found != null)
@@ -230,12 +230,12 @@ namespace com.obnetia.ontology.model
 		/// so we use that and not the definition.
 		public static Concept[] findChildConcepts(Concept startConcept)
 		{
-			System.Collections.ArrayList availProtTable = new System.Collections.ArrayList();
+			System.Collections.ArrayList subConcepts = new System.Collections.ArrayList();
 			//find all relevant concepts throughout all queried trees
-			availProtTable.AddRange(getSubConcepts(startConcept, new System.Collections.Hashtable()));
+			subConcepts.AddRange(getSubConcepts(startConcept, new System.Collections.Hashtable()));
 			//eliminate double ups 
 			System.Collections.Hashtable singleFindTable = new System.Collections.Hashtable();
-			foreach (System.Object resC in availProtTable)
+			foreach (System.Object resC in subConcepts)
 			{
 				if (!singleFindTable.ContainsKey(resC))
 					singleFindTable.Add(resC, null);
@@ -383,11 +383,11 @@ namespace com.obnetia.ontology.model
 		/// Find a concept corresponding to a particular name.
 		public static Concept findConcept(Concept g, System.String name)
 		{
-			Concept[] availExons = g.AllConcepts;
-			for (int pos = 0; pos < availExons.Length; pos++)
+			Concept[] concepts = g.AllConcepts;
+			for (int pos = 0; pos < concepts.Length; pos++)
 			{
-				if (availExons[pos].name.Equals(name))
-					return availExons[pos];
+				if (concepts[pos].name.Equals(name))
+					return concepts[pos];
 			}
 			return null;
 		}
@@ -412,12 +412,12 @@ namespace com.obnetia.ontology.model
 					{
 						if (ac[a].synonms != null)
 						{
-							System.String[] trits = ac[a].synonms;
-							for (int b = 0; b < trits.Length; b++)
+							System.String[] synonyms = ac[a].synonms;
+							for (int b = 0; b < synonyms.Length; b++)
 							{
-								System.String trit = trits[b];
-								if (!g.accMapping.ContainsKey(trit))
-									g.accMapping.Add(trit, ac[a]);
+								System.String synonym = synonyms[b];
+								if (!g.accMapping.ContainsKey(synonym))
+									g.accMapping.Add(synonym, ac[a]);
 							}
 						}
 					}
