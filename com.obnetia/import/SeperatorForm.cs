@@ -3,7 +3,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.IO;
-using System.Data.OleDb;
 using System.Text;
 
 namespace com.obnetia.import
@@ -239,7 +238,6 @@ namespace com.obnetia.import
 			}
 			set
 			{
-				OleDbConnection connection=null;
 				try
 				{
 					fileName=value;
@@ -251,7 +249,6 @@ namespace com.obnetia.import
 					{
 						if(File.Exists(fileName) )
 						{
-							FileInfo file=new FileInfo(fileName);
 							using StreamReader read=File.OpenText(fileName);
 
 							colNames=getLine(read);
@@ -302,18 +299,14 @@ namespace com.obnetia.import
 							}
 							read.Close();
 						}
-					}catch(Exception odbc)
+					}catch(Exception readError)
 					{
-						Console.WriteLine(odbc.StackTrace);
+						Console.WriteLine(readError.StackTrace);
 						// The outer handler offers to convert the file.
 						throw;
 					}
 				}catch(Exception)
 				{
-					if(connection!=null)
-					{
-						connection.Close();
-					}
 					if(!checkFile)
 					{
 						MessageBox.Show("Unable to read or convert this file");
