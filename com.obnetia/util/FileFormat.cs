@@ -103,7 +103,7 @@ using System.Runtime.Serialization.Formatters.Binary;
           }
         }
       }
-      object[] objs=new object[(uint)objectNames.Length];
+      object[] objs=new object[objectNames.Length];
       for (int i=0;i<objectNames.Length;i++) {
         if (objh.ContainsKey(objectNames[i]))
           objs[i]=objh[objectNames[i]];
@@ -154,7 +154,7 @@ using System.Runtime.Serialization.Formatters.Binary;
         }
       }
 
-      object[][] obja=new object[(uint)objh.Keys.Count][];
+      object[][] obja=new object[objh.Keys.Count][];
       int count=0;
       foreach (string str in tagarraylist) {
         obja[count]=new object[2];
@@ -179,7 +179,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 
   /// <summary>
   /// This binder maps serialised objects to their class types,
-  /// or to DymmyObject if the classtype cannot be located.
+  /// or to DummyObject if the classtype cannot be located.
   /// This is usefull if a serialised objects is continually
   /// renamed before serialisation.
   /// Only this program's own types, and plain values, strings, Hashtables and ArrayLists

@@ -116,7 +116,7 @@ namespace com.obnetia.util {
                 // Hashtable.Add throws if a full type name is already present, so two loaded
                 // assemblies exporting the same type name raise an exception inside the resolve
                 // handler.
-                typeTable.Add(types[i].FullName, (Type) types[i]);
+                typeTable.Add(types[i].FullName, types[i]);
             }
             return newAssembly;
         }

@@ -60,19 +60,19 @@ namespace com.obnetia.ontology.connection
           if (l==null)
             go=false;
           else if (l.Length!=0) {
-            string[] headers=l.Split('\t');
+            string[] fields=l.Split('\t');
             // No point in continuing...
-            if (headers.Length!=NoColumns) {
+            if (fields.Length!=NoColumns) {
               Console.WriteLine("File format error at line "+lineNo );
               continue;
             }
 
-            string dbid=headers[DatabaseIdColumn];
-            string goid=headers[GoIdColumn];
+            string dbid=fields[DatabaseIdColumn];
+            string goid=fields[GoIdColumn];
 
             string dbname=null;
             if(DatabaseNameColumn!=-1) {
-              dbname=headers[DatabaseNameColumn];
+              dbname=fields[DatabaseNameColumn];
             }
 
             Concept c=Concept.getConceptByAcc(conceptModel.Concept,goid);
@@ -80,10 +80,10 @@ namespace com.obnetia.ontology.connection
             if (c!=null){
               ClassifiedInstance thisCI=new ClassifiedInstance();
               if (EvidenceColumn!=-1) {
-                thisCI.evidence=headers[EvidenceColumn];
+                thisCI.evidence=fields[EvidenceColumn];
               } if (ScoreColumn!=-1) {
                 try {
-                  thisCI.score=double.Parse(headers[ScoreColumn]);
+                  thisCI.score=double.Parse(fields[ScoreColumn]);
                 } catch (Exception) {
                   Console.WriteLine("File format error at line "+lineNo +" column "+ScoreColumn);
                 }
@@ -95,7 +95,7 @@ namespace com.obnetia.ontology.connection
               ((ArrayList)conceptHash[c]).Add(thisCI);
 
               // Get or instanciate this productInstance
-              string id=headers[DatabaseIdColumn]+"/"+dbname;
+              string id=fields[DatabaseIdColumn]+"/"+dbname;
               ProductInstance pi=null;
               if (productHash.ContainsKey(id)) {
                 pi=(ProductInstance)productHash[id];
@@ -103,9 +103,9 @@ namespace com.obnetia.ontology.connection
                 pi=new ProductInstance();
                 pi.name=dbname;
                 if (DescriptionColumn!=-1) {
-                  pi.description=headers[DescriptionColumn];
+                  pi.description=fields[DescriptionColumn];
                 }
-                pi.database=headers[DatabaseIdColumn];
+                pi.database=fields[DatabaseIdColumn];
                 productHash.Add(id,pi);
                 productToClassifierHash.Add(pi,new Hashtable());
               }
@@ -146,9 +146,9 @@ namespace com.obnetia.ontology.connection
       OBOReader reader=new OBOReader();
       reader.FileName="c:\\GEOSOFT\\goslim_generic.obo.txt";
       reader.Init();
-      Concept bioroot=reader.MetaInformation[2].RootConcept;
+      Concept bioroot=reader.MetaInformation[(int)DataAspect.BIOLOGICAL].RootConcept;
       GOInstanceReader insReader=new GOInstanceReader();
-      insReader.conceptModel=new ConceptModel(reader.MetaInformation[2]);
+      insReader.conceptModel=new ConceptModel(reader.MetaInformation[(int)DataAspect.BIOLOGICAL]);
       insReader.FileName="c:\\GEOSOFT\\gene_association.goa_human";
       com.obnetia.import.ImportForm ifm=new com.obnetia.import.ImportForm();
       ifm.FileName="c:\\GEOSOFT\\gene_association.goa_human";
