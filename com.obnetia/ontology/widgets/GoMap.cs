@@ -10,7 +10,7 @@ namespace com.obnetia.ontology.widgets
 {    
 	
 	/// <summary>
-	/// Summary description for GoViewer.
+	/// Summary description for GoMap.
 	/// </summary>
 	public class GoMap : System.Windows.Forms.UserControl, IOntologyBrowser, IScoreBrowser, IConceptBrowser
 	{
@@ -119,7 +119,7 @@ namespace com.obnetia.ontology.widgets
 		protected ConceptModel conceptModel;
 		private bool animating = false;
 		protected bool addedParentResize = false;
-		private Image bb;
+		private Image dashBoardTexture;
 
 		// Sizing properties
 		protected int minRadius = 15;
@@ -141,7 +141,7 @@ namespace com.obnetia.ontology.widgets
 			imageList.ImageSize = new System.Drawing.Size(32, 32);
 			imageList.ImageStream = ((System.Windows.Forms.ImageListStreamer)(resources.GetObject("imageList1.ImageStream")));
 			imageList.TransparentColor = System.Drawing.Color.Transparent;
-			bb = imageList.Images[10];
+			dashBoardTexture = imageList.Images[10];
 			
 			this.Paint += new System.Windows.Forms.PaintEventHandler(this.doPaint);
 			this.MouseUp += new MouseEventHandler(this.doSelection);
@@ -518,7 +518,7 @@ namespace com.obnetia.ontology.widgets
 
 				for (this.xTrans=this.yTrans=0,fadeloops=0;fadeloops<factor && animating;fadeloops++)
 				{
-					fadeFactor = (float)((1.0f*((float)factor-(float)fadeloops)/(float)factor));
+					fadeFactor = (float)(factor-fadeloops)/factor;
 					Refresh();
 				}
 			}		
@@ -611,7 +611,7 @@ namespace com.obnetia.ontology.widgets
 			this.AnimationConcept = new Concept[toPoints.Length];
 
 			int j = 0;
-			Concept jj;
+			Concept neighbour;
 			for (int i = 0; i < toConcept.relations.Length; i++)
 			{
 				if (toConcept.relations[i].IsNavigable)
@@ -622,11 +622,11 @@ namespace com.obnetia.ontology.widgets
 					float relativeX = (float)(Math.Cos(arc)*radius*xScale*(maxDepth+1)/(maxDepth+1));
 					float relativeY = (float)(Math.Sin(arc)*radius*yScale*(maxDepth+1)/(maxDepth+1));
 
-					jj = toConcept.relations[i].toConcept;
-					if (toConcept.Equals(jj))
-						jj = toConcept.relations[i].fromConcept;
-					int key = (int)lookup[jj];
-					this.AnimationConcept[j] = jj;
+					neighbour = toConcept.relations[i].toConcept;
+					if (toConcept.Equals(neighbour))
+						neighbour = toConcept.relations[i].fromConcept;
+					int key = (int)lookup[neighbour];
+					this.AnimationConcept[j] = neighbour;
 					//get the relative locations
 					fromPoints[key] = new int[2];
 					fromPoints[key][0] = (int)(relativeX);
@@ -693,7 +693,7 @@ namespace com.obnetia.ontology.widgets
 
 				for (int i = 0; i < factor && animating; i++)
 				{
-					fadeFactor = (float)((1.0f*(i+1)/factor));
+					fadeFactor = 1.0f*(i+1)/factor;
 					Refresh();
 				}
 			}
@@ -1006,17 +1006,17 @@ namespace com.obnetia.ontology.widgets
 					offScreenBmp = new Bitmap (base.Width, base.Height, screen);
 					dashBoardBmp = new Bitmap (base.Width, base.Height, screen);
 					screen.Dispose();
-					TextureBrush tbrDiag1 = new TextureBrush(bb);
+					TextureBrush dashBoardBrush = new TextureBrush(dashBoardTexture);
 
 					Graphics dashBoardDC = Graphics.FromImage(this.dashBoardBmp);
 					offScreenDC = Graphics.FromImage(this.offScreenBmp);
 
 					offScreenDC.FillRectangle( System.Drawing.Brushes.LightGray,0, 0, base.Width, base.Height );
-					dashBoardDC.FillRectangle(tbrDiag1, 0, 0, base.Width, base.Height);
+					dashBoardDC.FillRectangle(dashBoardBrush, 0, 0, base.Width, base.Height);
 					dashBoardDC.FillEllipse(System.Drawing.Brushes.Black, 0, 0, base.Width, base.Height);
 					dashBoardDC.FillEllipse(System.Drawing.Brushes.Cyan, 4, 4, this.Width-8, this.Height-8);
 					this.dashBoardBmp.MakeTransparent(Color.Cyan);
-					dashBoardDC.Dispose(); tbrDiag1.Dispose();
+					dashBoardDC.Dispose(); dashBoardBrush.Dispose();
 
 					this.recalculateGraph();
 					this.drawConcepts(this.visibleRelationships, offScreenDC);
@@ -1308,20 +1308,20 @@ namespace com.obnetia.ontology.widgets
 					variance = (stopArc-startArc)/2;
 				float arc = startArc;
 				for ( int i = 0; i < c.relations.Length; i++ ){
-					Concept jj = null;
+					Concept neighbour = null;
 					bool inverse = false;
 					if (c.relations[i].IsNavigable && c.relations[i].fromConcept == c && c.relations[i].toConcept != null)
 					{
-						jj = c.relations[i].toConcept;
+						neighbour = c.relations[i].toConcept;
 						inverse = false;
 					}
 					else if (c.relations[i].IsNavigable && c.relations[i].toConcept == c && c.relations[i].fromConcept != null)
 					{
-						jj = c.relations[i].fromConcept;
+						neighbour = c.relations[i].fromConcept;
 						inverse = true;
 					}
 
-					if (jj != null)
+					if (neighbour != null)
 					{
 						//Calculate the new ellipse coordinates
 						float xPosition = (float)(Math.Cos(arc)*radius*xScale*((maxDepth+1-depth))/((maxDepth+1)));
@@ -1339,9 +1339,9 @@ namespace com.obnetia.ontology.widgets
 						rel.inverse = inverse;
 						rel.depth = depth;
 						((ArrayList)relationshipTable[from]).Add(rel);
-						vconcepts.Add(jj);
+						vconcepts.Add(neighbour);
 						
-						calculateConcept( relationshipTable, points, vconcepts, g, jj, radius,  xpos+xPosition, ypos + yPosition, arc-variance/2.0f, arc+variance/2.0f, depth+1);
+						calculateConcept( relationshipTable, points, vconcepts, g, neighbour, radius,  xpos+xPosition, ypos + yPosition, arc-variance/2.0f, arc+variance/2.0f, depth+1);
 						arc += variance;
 					}
 					

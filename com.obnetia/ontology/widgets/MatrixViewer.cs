@@ -32,7 +32,7 @@ namespace com.obnetia.ontology.widgets
         protected EventHandler parentHandler;
 
         private Hashtable cacheColorMap = new Hashtable();
-        private Hashtable ccolorMap = new Hashtable();
+        private Hashtable colorMap = new Hashtable();
 
         public int[] GeneCount;
         private Hashtable elements;
@@ -51,14 +51,14 @@ namespace com.obnetia.ontology.widgets
         private int xOffset = 30;
         private int yOffset = 30;
 
-        private EventHandler m;
+        private EventHandler selectionChangedHandler;
 
         public event EventHandler selectionChangedEvent
         {
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { m += value;}
+            add { selectionChangedHandler += value;}
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { m -= value;}
+            remove { selectionChangedHandler -= value;}
         }
 
         public int noItems = -1;
@@ -129,9 +129,9 @@ namespace com.obnetia.ontology.widgets
                 if (pi.classifiedInstances.Length > 1)
                 {
                     currentOntology.Add(product, pi);
-                    Hashtable colummList = new Hashtable();
+                    Hashtable columnList = new Hashtable();
 
-                    finalMatrix.Add(product, colummList);
+                    finalMatrix.Add(product, columnList);
 
                     ArrayList classifiedElementsWithTerm = new ArrayList();
                     ArrayList possiblePositiveElements = new ArrayList();
@@ -142,9 +142,9 @@ namespace com.obnetia.ontology.widgets
 
                         for (int j = 0; j < c.instances.Length; j++)
                         {
-                            if (!colummList.ContainsKey(c.instances[j].productInstance.ToString()))
+                            if (!columnList.ContainsKey(c.instances[j].productInstance.ToString()))
                             {
-                                colummList.Add(c.instances[j].productInstance.ToString(),
+                                columnList.Add(c.instances[j].productInstance.ToString(),
                                     new bool[] { true });
                             }
 
@@ -240,19 +240,19 @@ namespace com.obnetia.ontology.widgets
                 return;
             }
 
-            Hashtable matrix3 = (Hashtable)elementTable[CurrentConcept];
-            if (matrix3 == null)
+            Hashtable productTable = (Hashtable)elementTable[CurrentConcept];
+            if (productTable == null)
             {
-                matrix3 = new Hashtable();
-                elementTable.Add(CurrentConcept, matrix3);
+                productTable = new Hashtable();
+                elementTable.Add(CurrentConcept, productTable);
             }
             for (int i = 0; i < CurrentConcept.instances.Length; i++)
             {
                 ClassifiedInstance ci = CurrentConcept.instances[i];
-                matrix3 = (Hashtable)elementTable[CurrentConcept];
-                if (!matrix3.ContainsKey(ci.productInstance.ToString()))
+                productTable = (Hashtable)elementTable[CurrentConcept];
+                if (!productTable.ContainsKey(ci.productInstance.ToString()))
                 {
-                    matrix3.Add(ci.productInstance.ToString(), new bool[] { true });
+                    productTable.Add(ci.productInstance.ToString(), new bool[] { true });
                 }
                 ProductInstance p = ci.productInstance;
                 if (!products.ContainsKey(p.ToString()))
@@ -264,17 +264,17 @@ namespace com.obnetia.ontology.widgets
                     ClassifiedInstance u = p.classifiedInstances[j];
                     if (elementTable.ContainsKey(u.concept))
                     {
-                        matrix3 = (Hashtable)elementTable[u.concept];
+                        productTable = (Hashtable)elementTable[u.concept];
                     }
                     else
                     {
-                        matrix3 = new Hashtable();
-                        elementTable.Add(u.concept, matrix3);
+                        productTable = new Hashtable();
+                        elementTable.Add(u.concept, productTable);
                     }
 
-                    if (u != ci && !matrix3.ContainsKey(u.productInstance.ToString()))
+                    if (u != ci && !productTable.ContainsKey(u.productInstance.ToString()))
                     {
-                        matrix3.Add(u.productInstance.ToString(), new bool[] { true });
+                        productTable.Add(u.productInstance.ToString(), new bool[] { true });
                     }
                     if (u != ci && !products.ContainsKey(u.productInstance.ToString()))
                     {
@@ -399,10 +399,10 @@ namespace com.obnetia.ontology.widgets
                 return;
             }
 
-            int hegiht = elements.Keys.Count + yOffset;
+            int height = elements.Keys.Count + yOffset;
             int width = matrix.Keys.Count + xOffset + 2;
 
-            Size = new Size(width, hegiht);
+            Size = new Size(width, height);
             this.Invalidate();
         }
 
@@ -420,7 +420,7 @@ namespace com.obnetia.ontology.widgets
         {
             get
             {
-                return ccolorMap;
+                return colorMap;
             }
             set
             {
@@ -428,19 +428,19 @@ namespace com.obnetia.ontology.widgets
                 {
                     return;
                 }
-                ccolorMap = value;
+                colorMap = value;
 
-                if (ccolorMap == null)
+                if (colorMap == null)
                 {
-                    ccolorMap = new Hashtable();
+                    colorMap = new Hashtable();
                 }
 
-                foreach (String s in ccolorMap.Keys)
+                foreach (String s in colorMap.Keys)
                 {
                     if (cacheColorMap.ContainsKey(s))
                     {
                         cacheColorMap.Remove(s);
-                        cacheColorMap.Add(s, ccolorMap[s]);
+                        cacheColorMap.Add(s, colorMap[s]);
                     }
                 }
                 replotData = true;
@@ -487,7 +487,7 @@ namespace com.obnetia.ontology.widgets
                     return (Color)cacheColorMap[key];
                 }
 
-                System.Int32 mult = 0;
+                int mult = 0;
                 for (int i = 0; i < map.Length; i++)
                 {
                     if (map[i])
@@ -556,14 +556,14 @@ namespace com.obnetia.ontology.widgets
             }
 
 
-            if (ccolorMap.ContainsKey(k))
+            if (colorMap.ContainsKey(k))
             {
-                return (Color)ccolorMap[k];
+                return (Color)colorMap[k];
             }
 
             Color d = makeColor(map, k);
 
-            ccolorMap.Add(k, d);
+            colorMap.Add(k, d);
             
             
             return d;
@@ -613,7 +613,7 @@ namespace com.obnetia.ontology.widgets
                     }
 
 
-                    bool[] bb = new bool[geneNames.Length];
+                    bool[] selection = new bool[geneNames.Length];
 
                     if (!selectedGeneNames[index])
                     {
@@ -632,9 +632,9 @@ namespace com.obnetia.ontology.widgets
                         }
                     }
 
-                    bb[index] = true;
+                    selection[index] = true;
 
-                    setSelectedGenes(bb);
+                    setSelectedGenes(selection);
 
                    
                 }
@@ -647,7 +647,7 @@ namespace com.obnetia.ontology.widgets
                         return;
                     }
 
-                    bool[] bb = new bool[ontNames.Length];
+                    bool[] selection = new bool[ontNames.Length];
 
 
                     if (!selectedOntologyTerms[index])
@@ -671,8 +671,8 @@ namespace com.obnetia.ontology.widgets
                     }
 
 
-                    bb[index] = true;
-                    setSelectedOntology(bb);
+                    selection[index] = true;
+                    setSelectedOntology(selection);
 
                    
                         
@@ -722,9 +722,9 @@ namespace com.obnetia.ontology.widgets
                 }
             }
 
-            if (m != null)
+            if (selectionChangedHandler != null)
             {
-                m.Invoke(this, EventArgs.Empty);
+                selectionChangedHandler.Invoke(this, EventArgs.Empty);
             }
 
             this.Invalidate();
@@ -760,9 +760,9 @@ namespace com.obnetia.ontology.widgets
                 }
             }
 
-            if (m != null)
+            if (selectionChangedHandler != null)
             {
-                m.Invoke(this, EventArgs.Empty);
+                selectionChangedHandler.Invoke(this, EventArgs.Empty);
             }
 
             this.Invalidate();
@@ -830,8 +830,8 @@ namespace com.obnetia.ontology.widgets
                             && geneNameIndex >= 0
                             && ontNameIndex >= 0)
                         {
-                            Hashtable ht3 = (Hashtable)matrix[ontNames[e.X - xOffset]];
-                            if (ht3.ContainsKey(geneNames[e.Y - yOffset]))
+                            Hashtable column = (Hashtable)matrix[ontNames[e.X - xOffset]];
+                            if (column.ContainsKey(geneNames[e.Y - yOffset]))
                             {
 
 
@@ -958,9 +958,9 @@ namespace com.obnetia.ontology.widgets
                         this.selectedGeneNames[lastGeneToolTip] = true;
                         this.selectedOntologyTerms[lastOntToolTip] = true;
 
-                        if (m != null)
+                        if (selectionChangedHandler != null)
                         {
-                            m.Invoke(this, EventArgs.Empty);
+                            selectionChangedHandler.Invoke(this, EventArgs.Empty);
                         }
                     }
                     else if (ontNameIndex >= 0 && geneNameIndex >= 0)
@@ -970,15 +970,15 @@ namespace com.obnetia.ontology.widgets
 
                         for (int i = geneNameIndex; i <= geneNameIndex + width && i < ontNames.Length; i++)
                         {
-                            Hashtable ht3 = (Hashtable)matrix[ontNames[i]];
+                            Hashtable column = (Hashtable)matrix[ontNames[i]];
 
 
 
                             for (int j = ontNameIndex; j <= ontNameIndex + height && j < geneNames.Length; j++)
                             {
-                                if (ht3.ContainsKey(geneNames[j]))
+                                if (column.ContainsKey(geneNames[j]))
                                 {
-                                    bool[] map = (bool[])ht3[geneNames[j]];
+                                    bool[] map = (bool[])column[geneNames[j]];
 
                                     bool draw = false;
 
@@ -1024,9 +1024,9 @@ namespace com.obnetia.ontology.widgets
                             }
                         }
 
-                        if (m != null)
+                        if (selectionChangedHandler != null)
                         {
-                            m.Invoke(this, EventArgs.Empty);
+                            selectionChangedHandler.Invoke(this, EventArgs.Empty);
                         }
                     }
 
@@ -1098,7 +1098,7 @@ namespace com.obnetia.ontology.widgets
 		{
 			MenuItem m = (MenuItem) sender;
 			m.Checked = !m.Checked;
-            ccolorMap= new System.Collections.Hashtable();
+            colorMap= new System.Collections.Hashtable();
             this.stats = new Hashtable();
 			replotData = true;
 			Invalidate();
