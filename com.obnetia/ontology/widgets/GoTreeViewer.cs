@@ -27,7 +27,7 @@ namespace com.obnetia.ontology.widgets
 		protected Hashtable conceptGeneTable = new Hashtable();
 		protected Font hasItemsFont = new Font(FontFamily.GenericSansSerif, 8 ,FontStyle.Bold);
 		protected Font hasNoItemsFont = new Font(FontFamily.GenericSansSerif, 8 ,FontStyle.Regular);
-		protected Hashtable goodTable = new Hashtable();
+		protected Hashtable renamedNodes = new Hashtable();
 		protected bool replotData = false;
 
 		public bool UseColor = true;
@@ -51,7 +51,7 @@ namespace com.obnetia.ontology.widgets
 			// set the root node name
 			treeView1.Nodes[0].Text = conceptModel.Concept.name + "(" + 
 				sm.getScore(conceptModel.Concept)+ ")";
-			goodTable = new Hashtable();
+			renamedNodes = new Hashtable();
 			this.replotData = true;
 			treeView1.BeginUpdate();
 			renameImmediate(treeView1.Nodes[0]);
@@ -63,8 +63,8 @@ namespace com.obnetia.ontology.widgets
 			if( parent == null )
 				return;
 			if( ! parent.IsVisible && ! parent.IsExpanded ) return;
-			if( goodTable.ContainsKey(parent) ) return;
-			goodTable.Add(parent , null);
+			if( renamedNodes.ContainsKey(parent) ) return;
+			renamedNodes.Add(parent , null);
 			Relation rel = (Relation) parent.Tag;
 			if( rel != null )
 				parent.Text = rel.toConcept.name + "(" + 
@@ -422,28 +422,28 @@ namespace com.obnetia.ontology.widgets
 			// if the Tag is null, this is the root, and we want to set the 
 			// score scorefor this.
 
-			if( ! goodTable.ContainsKey(args.Node ) )
+			if( ! renamedNodes.ContainsKey(args.Node ) )
 			{
 				Relation rel = (Relation)args.Node.Tag;
 				if( rel != null )
 				{
 					args.Node.Text = rel.toConcept.name + "(" + 
 						scoreModel.getScore(rel.toConcept)+ ")";
-					goodTable.Add(args.Node, null);
+					renamedNodes.Add(args.Node, null);
 				}
 			}
 			treeView1.BeginUpdate();
 			// iterate over the child items, and do
 			foreach( TreeNode node in args.Node.Nodes )
 			{
-				if( ! goodTable.ContainsKey(node ) )
+				if( ! renamedNodes.ContainsKey(node ) )
 				{
 					Relation rel = (Relation)node.Tag;
 					if( rel != null )
 					{
 						node.Text = rel.toConcept.name + "(" + 
 							scoreModel.getScore(rel.toConcept)+ ")";
-						goodTable.Add(node, null);
+						renamedNodes.Add(node, null);
 					}
 				}
 			}

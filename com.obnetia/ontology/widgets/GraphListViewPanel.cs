@@ -44,17 +44,17 @@ namespace com.obnetia.ontology.widgets
 			}
 #endregion
 
-			#region implemented interface IOntologyTreeBrowser
+			#region implemented interface IOntologyBrowser
 			/// <summary>
 			/// If selection have been made by a selectionModel this class can
 			/// register as a consumer and act on changes.
 			/// </summary>
 			public void setSelectionModel(GraphSelectionModel sm) {
 				if(this.selectionModel != null) {
-					this.selectionModel.removeConsumer( (IOntologyBrowser)this );
+					this.selectionModel.removeConsumer( this );
 				}
 				this.selectionModel = sm;
-				selectionModel.addConsumer( (IOntologyBrowser)this );
+				selectionModel.addConsumer( this );
 			}
 
 			/// <summary>
@@ -106,10 +106,10 @@ namespace com.obnetia.ontology.widgets
 			/// </summary>
 			public void setConceptModel( ConceptModel cm ) {
 				if(this.conceptModel != null) {
-					this.conceptModel.removeConsumer( (IOntologyBrowser)this );
+					this.conceptModel.removeConsumer( this );
 				}
 				this.conceptModel = cm;
-				this.conceptModel.addConsumer( (IOntologyBrowser)this );
+				this.conceptModel.addConsumer( this );
 				this.CurrentConcept = cm.Concept;
 			}
 
@@ -406,8 +406,8 @@ namespace com.obnetia.ontology.widgets
 					components.Dispose();
 				}
 				UNDERLINEDFONT.Dispose();
-				if(this.selectionModel != null) this.selectionModel.removeConsumer( (IOntologyBrowser)this );
-				if(this.conceptModel != null) this.conceptModel.removeConsumer( (IOntologyBrowser)this );
+				if(this.selectionModel != null) this.selectionModel.removeConsumer( this );
+				if(this.conceptModel != null) this.conceptModel.removeConsumer( this );
 			}
 			base.Dispose( disposing );
 		}
@@ -642,8 +642,8 @@ namespace com.obnetia.ontology.widgets
 					AnchorStyles.Right|AnchorStyles.Bottom;
 				
 				GraphListViewPanel ot = new GraphListViewPanel();
-				sm.addConsumer( (IOntologyBrowser)ot );
-				cmod.addConsumer( (IOntologyBrowser)ot );
+				sm.addConsumer( ot );
+				cmod.addConsumer( ot );
 				ot.setConceptModel( cmod );
 				ot.setSelectionModel( sm );
 				ot.Size = p.Size;

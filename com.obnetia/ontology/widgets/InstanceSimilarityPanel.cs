@@ -405,10 +405,10 @@ namespace com.obnetia.ontology.widgets{
             OBOReader reader = new OBOReader();
             reader.FileName = "c:\\GEOSOFT\\gene_ontology.obo.txt";
             reader.Init();
-            Concept cr0 = reader.MetaInformation[2].RootConcept;
+            Concept cr0 = reader.MetaInformation[(int)DataAspect.BIOLOGICAL].RootConcept;
 
             GOInstanceReader gor = new GOInstanceReader();
-            gor.conceptModel = new ConceptModel(reader.MetaInformation[2]);
+            gor.conceptModel = new ConceptModel(reader.MetaInformation[(int)DataAspect.BIOLOGICAL]);
             gor.FileName = "c:\\GEOSOFT\\gene_association.goa_human";
             gor.DatabaseIdColumn = 0;
             gor.DatabaseNameColumn = 1;
@@ -434,7 +434,7 @@ namespace com.obnetia.ontology.widgets{
 
             ispa.setConceptModel(gor.conceptModel);
             ispa.setSelectionModel(gsm);
-            ispa.CurrentConcept = gor.conceptModel.Concept.AllConcepts[Int32.Parse("2")];
+            ispa.CurrentConcept = gor.conceptModel.Concept.AllConcepts[2];
             ispa.ParentOnResize(null, new EventArgs());
             Application.Run(f);
 

@@ -80,27 +80,27 @@ namespace com.obnetia.ontology.widgets {
             resultList = new ArrayList();
             scoreList = new ArrayList();
             for (int i = 0; i < conceptModel.Concept.AllConcepts.Length; i++) {
-                Concept msi = conceptModel.Concept.AllConcepts[i];
+                Concept concept = conceptModel.Concept.AllConcepts[i];
                 // Ranks are 1 for an exact name, 2 for a name prefix, 3 for a name containing the
                 // text and 4 for a definition containing it; the else-if chain gives each concept
                 // only its best rank. Searching "cell", for example, ranks "Cell" 1, "Cell wall"
                 // 2, "Blood cell" 3, and a concept whose definition alone contains "cell" 4.
-                if (nameChecked && searchString.Equals(msi.name.ToLower())) {
-                    resultList.Add(msi);
+                if (nameChecked && searchString.Equals(concept.name.ToLower())) {
+                    resultList.Add(concept);
                     scoreList.Add(1);
                 }
-                else if (nameChecked && msi.name.ToLower().StartsWith(searchString)) {
-                    resultList.Add(msi);
+                else if (nameChecked && concept.name.ToLower().StartsWith(searchString)) {
+                    resultList.Add(concept);
                     scoreList.Add(2);
                 }
-                else if (nameChecked && msi.name.ToLower().IndexOf(searchString) != -1) {
-                    resultList.Add(msi);
+                else if (nameChecked && concept.name.ToLower().IndexOf(searchString) != -1) {
+                    resultList.Add(concept);
                     scoreList.Add(3);
                 }
                 else if (defChecked &&
-                         msi.definition != null &&
-                         msi.definition.ToLower().IndexOf(searchString) != -1) {
-                    resultList.Add(msi);
+                         concept.definition != null &&
+                         concept.definition.ToLower().IndexOf(searchString) != -1) {
+                    resultList.Add(concept);
                     scoreList.Add(4);
                 }
                 if (abortThread) {
@@ -297,18 +297,18 @@ namespace com.obnetia.ontology.widgets {
             // Clearing the flag here undoes any earlier Reset so that the new search runs.
             abortThread = false;
             ThreadStart ts = new ThreadStart(search);
-            Thread start = new Thread(ts);
-            start.Start();
+            Thread searchThread = new Thread(ts);
+            searchThread.Start();
         }
         private void resultListView_SelectedIndexChanged(object sender, System.EventArgs e) {
             if (resultListView.SelectedItems.Count == 0) {
                 return;
             }
             ListViewItem lvi = resultListView.SelectedItems[0];
-            Concept mi = (Concept) lvi.Tag;
+            Concept concept = (Concept) lvi.Tag;
             // With no selection model, a click only highlights the row.
             if (null != selectionModel) {
-                selectionModel.setSelection(mi);
+                selectionModel.setSelection(concept);
             }
 
         }

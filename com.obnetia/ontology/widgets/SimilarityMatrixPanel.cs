@@ -94,7 +94,7 @@ namespace com.obnetia.ontology.widgets
         }
 		protected Graphics offScreenDC;
 		protected Bitmap offScreenBmp; 
-        protected int[] horitzonalMarks;
+        protected int[] horizontalMarks;
 
         public Concept[] RelatedConcepts;
         public ClassifiedInstance[] RelatedInstances;
@@ -237,8 +237,8 @@ namespace com.obnetia.ontology.widgets
                         args.Y > yoffset && args.Y < (GridHeight + yoffset)))
                 {
                     // do row selection
-                    selectedRows = new bool[(uint)RelatedInstances.Length];
-                    selectedColumns = new bool[(uint)RelatedConcepts.Length];
+                    selectedRows = new bool[RelatedInstances.Length];
+                    selectedColumns = new bool[RelatedConcepts.Length];
                     selectedCells = new bool[RelatedMatrix.GetLength(0), RelatedMatrix.GetLength(1)];
                     selectedRows[k] = true;
                     if (rowSelectionHandler != null) this.rowSelectionHandler(this, EventArgs.Empty);
@@ -251,8 +251,8 @@ namespace com.obnetia.ontology.widgets
                 {
 
                     // do column select
-                    selectedRows = new bool[(uint)RelatedInstances.Length];
-                    selectedColumns = new bool[(uint)RelatedConcepts.Length];
+                    selectedRows = new bool[RelatedInstances.Length];
+                    selectedColumns = new bool[RelatedConcepts.Length];
                     selectedCells = new bool[RelatedMatrix.GetLength(0), RelatedMatrix.GetLength(1)];
 
                     selectedColumns[i] = true;
@@ -263,8 +263,8 @@ namespace com.obnetia.ontology.widgets
                         && RelatedMatrix[i, k] == true)
                 {
                     // do cell selection
-                    selectedRows = new bool[(uint)RelatedInstances.Length];
-                    selectedColumns = new bool[(uint)RelatedConcepts.Length];
+                    selectedRows = new bool[RelatedInstances.Length];
+                    selectedColumns = new bool[RelatedConcepts.Length];
                     selectedCells = new bool[RelatedMatrix.GetLength(0), RelatedMatrix.GetLength(1)];
 
                     selectedCells[i, k] = true;
@@ -319,9 +319,9 @@ namespace com.obnetia.ontology.widgets
             this.Invalidate();
         }
        
-        protected void calcMinDimensions(int wwidth, int hheight)
+        protected void calcMinDimensions(int width, int height)
         {
-            if (this.xScores == null) return;;
+            if (this.xScores == null) return;
             float wtot = 0;
             int i;
             for (i = 0; i < xScores.Length; i++)
@@ -330,8 +330,8 @@ namespace com.obnetia.ontology.widgets
             for (i = 0; i < yScores.Length; i++)
                 htot += yScores[i];
 
-            xFactor = (float)(wwidth - 2 * xoffset) / (float)wtot;
-            yFactor = (float)(hheight - 2 * yoffset) / (float)htot;
+            xFactor = (float)(width - 2 * xoffset) / wtot;
+            yFactor = (float)(height - 2 * yoffset) / htot;
 
             // compute grid parameters
             this.GridXScores = new int[xScores.Length];
@@ -359,9 +359,7 @@ namespace com.obnetia.ontology.widgets
         }
         protected void doDraw(System.Drawing.Graphics g)
         {
-            int wwidth=this.Width;
-            int hheight=this.Height;
-            if (this.xScores == null) return;;
+            if (this.xScores == null) return;
             if (replotData)
             {
 				if(selectedRows == null) selectedRows= new bool[RelatedInstances.Length];
@@ -453,9 +451,9 @@ namespace com.obnetia.ontology.widgets
             for (int i = 0; i < RelatedConcepts.Length; i++)
             {
                 // fill the vertical grey area representing relation level to target
-                if (horitzonalMarks[i] != -1)
+                if (horizontalMarks[i] != -1)
                 {
-                    g.FillRectangle(this.getGradientBrush(horitzonalMarks[i]),
+                    g.FillRectangle(this.getGradientBrush(horizontalMarks[i]),
                           xoffset + offset2,
                           2,
                           GridXScores[i],
@@ -635,7 +633,7 @@ namespace com.obnetia.ontology.widgets
             {
                 this.xScores = new float[RelatedConcepts.Length];
                 XLabels = new string[RelatedConcepts.Length];
-                this.horitzonalMarks = new int[RelatedConcepts.Length];
+                this.horizontalMarks = new int[RelatedConcepts.Length];
 
                 for (int i = 0; i < RelatedConcepts.Length; i++)
                 {
@@ -652,7 +650,7 @@ namespace com.obnetia.ontology.widgets
                         if (rel.IsNavigable && rel.fromConcept == this.CurrentConcept ||
                             rel.toConcept == this.CurrentConcept)
                         {
-                            this.horitzonalMarks[i] = 1;
+                            this.horizontalMarks[i] = 1;
                             break;
                         }
                     }
@@ -660,10 +658,10 @@ namespace com.obnetia.ontology.widgets
                 // now, determine parentage of row marker
                 for (int i = 0; i < RelatedConcepts.Length; i++)
                 {
-                    if (horitzonalMarks[i] != -1)
+                    if (horizontalMarks[i] != -1)
                     {
                         int depth = this.findDepth(this.CurrentConcept, RelatedConcepts[i]);
-                            this.horitzonalMarks[i] = depth;
+                            this.horizontalMarks[i] = depth;
                     }
                 }
                 
@@ -820,10 +818,10 @@ namespace com.obnetia.ontology.widgets
             com.obnetia.ontology.connection.OBOReader or = new com.obnetia.ontology.connection.OBOReader();
             or.FileName = "c:\\GEOSOFT\\goslim_generic.obo.txt";
             or.Init();
-            Concept c = or.MetaInformation[2].RootConcept;
+            Concept c = or.MetaInformation[(int)DataAspect.BIOLOGICAL].RootConcept;
 
             com.obnetia.ontology.connection.GOInstanceReader feedSource = new com.obnetia.ontology.connection.GOInstanceReader();
-            feedSource.conceptModel = new ConceptModel(or.MetaInformation[2]);
+            feedSource.conceptModel = new ConceptModel(or.MetaInformation[(int)DataAspect.BIOLOGICAL]);
             feedSource.FileName = "c:\\GEOSOFT\\gene_association.goa_human";
             feedSource.DatabaseIdColumn = 0;
             feedSource.DatabaseNameColumn = 1;

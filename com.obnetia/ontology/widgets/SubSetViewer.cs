@@ -77,14 +77,11 @@ namespace com.obnetia.ontology.widgets
           } else {
             orient = true;
           }
-          bool conceptIncn = true;
-          if(conceptIncn == true) {
-            selectedConcept = tmpC;
-            selectedRelation = tmpR;
-            oldRectangle = r;
-            this.STARTORIENTATION = orient;
-            break;
-          }
+          selectedConcept = tmpC;
+          selectedRelation = tmpR;
+          oldRectangle = r;
+          this.STARTORIENTATION = orient;
+          break;
         }
       }
               
@@ -131,7 +128,7 @@ namespace com.obnetia.ontology.widgets
 		}
 
 		protected void doDraw(System.Drawing.Graphics g) {
-			if(replotData.Equals(true)) {
+			if(replotData) {
 				if(this.offScreenBmp != null) {
 					this.offScreenDC.Dispose();
 					this.offScreenBmp.Dispose();
@@ -220,22 +217,22 @@ namespace com.obnetia.ontology.widgets
 		}
 
 		protected static ArrayList getParentConcepts(Concept c, Hashtable navChecker) {
-			ArrayList category1 = new ArrayList();
+			ArrayList parents = new ArrayList();
 			if(navChecker.ContainsKey(c.acc)) {
-				return category1;
+				return parents;
 			}
 			navChecker.Add(c.acc,null);
-			category1.Add(c);
+			parents.Add(c);
 			for(int i=0; i<c.relations.Length; i++) {
 				if(c.relations[i].fromConcept != null && c.relations[i].toConcept == c) {
 					if(c.relations[i].IsNavigable) {
 						ArrayList relationHolder = getParentConcepts(c.relations[i].fromConcept,
                                                                  navChecker);
-						category1.AddRange(relationHolder);
+						parents.AddRange(relationHolder);
 					}
 				}
 			}
-			return category1;
+			return parents;
 		}
 
     public class HistoryObject {
@@ -265,13 +262,12 @@ namespace com.obnetia.ontology.widgets
 			if(startConcept == null) {
 				return;
 			}
-			double cFreq = 0;
 			double total = 0;
-			double conceptScore = (double)this.scoreModel.getScore(startConcept) + 1;
+			double conceptScore = this.scoreModel.getScore(startConcept) + 1;
 			total += conceptScore;
 			int relCount = 0;
 			for(int i=0;i<startConcept.relations.Length;i++) {
-				double score = (double)this.scoreModel.getScore(startConcept.relations[i].toConcept) + 1;
+				double score = this.scoreModel.getScore(startConcept.relations[i].toConcept) + 1;
 				if(startConcept.relations[i].fromConcept.Equals(startConcept) &&
                  startConcept.relations[i].IsNavigable &&
                  score != 0) {
@@ -279,7 +275,6 @@ namespace com.obnetia.ontology.widgets
 					relCount ++;
 				}
 			}
-			int[] relOrder = new int[(uint)relCount];
 			int outline = 1;
 			System.Drawing.Pen currentPen = System.Drawing.Pens.Black;
 			if(depth == 0) {
@@ -370,15 +365,15 @@ namespace com.obnetia.ontology.widgets
 			} else {
 				this.magnificationList.Add(false);
 			}
-			double X = (double)conceptScore/(double)total;
+			double X = conceptScore/total;
 			double holdInc = 0;
 			for(int i=0;i<startConcept.relations.Length;i++) {
-				double score = (double)this.scoreModel.getScore(startConcept.relations[i].toConcept) + 1;
+				double score = this.scoreModel.getScore(startConcept.relations[i].toConcept) + 1;
 				if(startConcept.relations[i].fromConcept.Equals(startConcept) &&
                  startConcept.relations[i].IsNavigable &&
                  score != 0) {
 					double holder = 0;
-					double ratio2 = ((double)score/(double)total);
+					double ratio2 = score/total;
 					X += ratio2;
 					if(vertical) { 
 						holder = nwidth * ratio2;
@@ -480,7 +475,7 @@ namespace com.obnetia.ontology.widgets
 					break;
 				}
 			}
-			this.selectedItems = new int[(uint)selectionIndices.Count];
+			this.selectedItems = new int[selectionIndices.Count];
 			System.Array.Copy(selectionIndices.ToArray(),0,this.selectedItems,0,this.selectedItems.Length);
 			this.Invalidate();
 		}
