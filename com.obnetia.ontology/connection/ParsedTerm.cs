@@ -21,7 +21,7 @@ namespace com.obnetia.ontology.connection
 		//All sorts of synonums
 		public bool IsSubset;
 		public System.String Synonym;
-		public System.String SynomymRefs;
+		public System.String SynonymRefs;
 		public System.String RelatedSynonym;
 		public System.String ExactSynonym;
 		public System.String NarrowSynonym;
