@@ -95,7 +95,6 @@ using System.Runtime.Serialization.Formatters.Binary;
               objh.Add(s,o);
             }
           }
-          s=null;
         } catch (Exception) {
           // Otherwise ignore this... (it was not possible to deserialize a certain object)
           if (s==null) {
@@ -145,7 +144,6 @@ using System.Runtime.Serialization.Formatters.Binary;
           }
           // Listed only once its tag is in the table, so a repeated tag is skipped.
           tagarraylist.Add(s);
-          s=null;
         } catch (Exception) {
           // Otherwise ignore this... (it was not possible to deserialize a certain object)
           if (s==null) {
